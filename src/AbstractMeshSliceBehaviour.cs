@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public abstract class AbstractMeshSliceBehaviour : AbstractMonoBehaviour
+{
+    protected AbstractMeshSliceBehaviour()
+    {
+
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Camera))]
+[ExecuteInEditMode]
+public class ClockLevelCamera : AbstractMonoBehaviour
+{
+    public static ClockLevelCamera Instance { get; private set; }
+
+    public Camera Camera { get; private set; }
+
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+
+        if (Instance == null)
+        {
+            Instance = this;
+        }
+
+        Camera = GetComponent<Camera>();
+    }
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+
+        if (Instance == this)
+        {
+            Instance = null;
+        }
+    }
+}

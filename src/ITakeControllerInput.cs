@@ -1,0 +1,7 @@
+/// <summary>
+/// Lets a component report whether it currently accepts controller input.
+/// </summary>
+interface ITakeControllerInput
+{
+	bool ControllerInputEnabled { get; }
+}

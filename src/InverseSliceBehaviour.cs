@@ -1,0 +1,4 @@
+public class InverseSliceBehaviour : AbstractMeshSliceBehaviour
+{
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Levels.Argument
+{
+    [ExecuteInEditMode]
+    public class ArgumentLevelColorManager : AbstractMonoBehaviour
+    {
+        
+    }
+}

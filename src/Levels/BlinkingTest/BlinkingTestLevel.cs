@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Levels.BlinkingTest
+{
+  public class BlinkingTestLevel : AbstractLevel
+  {
+
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Levels.BoilerTest
+{
+  public class BoilerTestLevel : AbstractLevel
+  {
+
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Levels.Crush
+{
+    public class CrushLevelButton : AbstractMonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Levels.Discovery2
+{
+    public class Discovery2LevelNavigationLinePoint : AbstractMonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using Core;
+
+
+namespace Levels.Minigames.Conversation
+{
+	public class ConversationMinigameButton : UISimpleButton
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Levels.Minigames.Texting {
+	[RequireComponent(typeof(CanvasGroup))]
+	public class TextingMinigameBubbleHim : TextingMinigameAbstractBubble {
+
+	}
+}

@@ -1,0 +1,38 @@
+using FMODUnity;
+using UnityEngine;
+
+namespace Levels.MoveOn
+{
+    public class MoveOnLevelPanelPolaroid : AbstractMoveOnLevelPanel
+    {
+        protected override void OnNodeStart()
+        {
+            base.OnNodeStart();
+
+            TouchInputManager.Instance.OnTouchEndEvent += OnTouchEnd;
+        }
+
+        protected override void LateUpdate()
+        {
+            base.LateUpdate();
+
+            if (ContentNodeState != State.Started)
+            {
+                return;
+            }
+
+            if (ControllerUtils.InteractUp)
+            {
+                OnTouchEnd(null);
+            }
+        }
+
+        private void OnTouchEnd(TouchInfo touch)
+        {
+            if (ContentNodeState == State.Started)
+            {
+                CompleteContentNode();
+            }
+        }
+    }
+}

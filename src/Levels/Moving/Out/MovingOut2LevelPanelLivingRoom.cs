@@ -1,0 +1,44 @@
+namespace Levels.Moving.Out {
+    using Levels.Minigames.Shelf;
+    using UnityEngine;
+    using UnityEngine.Events;
+
+    /// <summary>
+    /// This is the livingroom panel logic for MovingOut2
+    /// </summary>
+    [RequireComponent(typeof(ContentNode))]
+    public class MovingOut2LevelPanelLivingRoom : AbstractMovingLevelItemPanel {
+
+        [Space(10.0f)]
+        [SerializeField]
+        private ShelfMinigameItem[] _hisItems;
+
+        /// <summary> <see cref="AbstractMovingLevelItemPanel"/> </summary>
+        protected override void CheckComplete() {
+            base.CheckComplete();
+
+            var allDone = true;
+
+            foreach (var item in this._hisItems) {
+                if (item.IsBeingTouched) {
+                    allDone = false;
+                }
+
+                if (item.ShelfID != "STORAGE" && item.ShelfID != "TRAY") {
+                    allDone = false;
+                }
+            }
+
+            if (allDone)
+                this.CompletePanel();
+        }
+
+        /// <summary> <see cref="AbstractMovingLevelItemPanel"/> </summary>
+        protected override void OnPanelComplete() {
+            base.OnPanelComplete();
+            this.TimeDelayedCallback(1.0f, () => {
+                this._tray.IsVisible = false;
+            });
+        }
+    }
+}

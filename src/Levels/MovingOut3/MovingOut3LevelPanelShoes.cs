@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Levels.MovingOut3
+{
+	[RequireComponent(typeof(ContentNode))]
+	public class MovingOut3LevelPanelShoes : AbstractMovingOut3LevelItemsPanel
+	{
+
+	}
+}

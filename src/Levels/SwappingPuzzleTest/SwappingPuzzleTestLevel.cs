@@ -1,0 +1,10 @@
+using UnityEngine;
+using Puzzles.Swapping;
+
+namespace Levels.SwappingPuzzleTest
+{
+  public class SwappingPuzzleTestLevel : AbstractLevel
+  {
+
+  }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Levels.TestNavButton
+{
+  public class TestNavButtonLevel : AbstractLevel
+  {
+  }
+}

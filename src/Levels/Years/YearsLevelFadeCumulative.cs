@@ -1,0 +1,84 @@
+using System.Linq;
+using UnityEngine;
+using Levels.WakeUp;
+
+namespace Levels.Years
+{
+  public class YearsLevelFadeCumulative : AbstractYearsLevelFadeBehaviour
+  {
+    [Header("Groups")]
+    [SerializeField]
+    private SpriteRenderer[] _sprites;
+
+    [Space(5f)]
+    [SerializeField, Tooltip("If false, first group will enter the frame fully visible")]
+    private bool _fadeInFirst;
+
+    [Header("Fading")]
+    [SerializeField, Range(0f, 0.5f), Tooltip("The distance two groups will fade into each other from, measured as a percentage of the length of one sequence")]
+    private float _crossfadeDistance = 0.25f;
+    [SerializeField, Tooltip("If true, start the sequence after the in curve and end before the out curve")]
+    private bool _fitBetweenCurves = true;
+
+    [SerializeField, Range(0f, 1f)]
+    private float _crossfadeRange = 1f;
+    
+    public override void Set(float value)
+    {
+      float start = _fitBetweenCurves ? Mathf.Lerp(0.5f, _curveLength * 0.5f, _crossfadeRange) : Mathf.Lerp(0.5f, 0f, _crossfadeRange);
+      float end = _fitBetweenCurves ? Mathf.Lerp(0.5f, 1f - (_curveLength * 0.5f), _crossfadeRange) : Mathf.Lerp(0.5f, 1f, _crossfadeRange);
+
+      float sequenceWidth = 1f / _sprites.Length;
+      float midpointOffset = sequenceWidth * _crossfadeDistance * _crossfadeRange * 0.5f;
+
+      // Reset all opacities
+      for (int i = 0; i < _sprites.Length; ++i)
+      {
+        SetAlpha(_sprites[i], 0f);
+      }
+
+      for (int i = 0; i < _sprites.Length; ++i)
+      {
+        SpriteRenderer spriteRenderer = _sprites[i];
+        if (spriteRenderer == null)
+        {
+          Debug.LogError($"[ClockLevelFadeSequence] ClockLevelFadeGroup[{i}] is null, skipping", gameObject);
+          continue;
+        }
+
+        // Calculate bounds
+        float min = Mathf.Lerp(start, end, sequenceWidth * i);
+        float max = Mathf.Lerp(start, end, sequenceWidth * (i + 1));
+        
+        MinMax seq = new MinMax(min, max);
+        MinMax seqFadeIn = new MinMax(seq.min - midpointOffset, seq.min + midpointOffset);
+
+        float fadeInOpacity = 0f;
+
+        if (i == 0 && !_fadeInFirst)
+          fadeInOpacity = 1f;
+
+        if (value < seqFadeIn.min)
+        {
+          // The value is outside of the target range
+          SetAlpha(spriteRenderer, fadeInOpacity);
+        }
+        else if (seqFadeIn.Contains(value))
+        {
+          // Interpolate between 0% -> 100% opacity
+          SetAlpha(spriteRenderer, Mathf.Lerp(fadeInOpacity, 1f, seqFadeIn.GetPercentage(value)));
+        }
+        else
+        {
+          // Set opacity to 100%
+          SetAlpha(spriteRenderer, 1f);
+        }
+      }
+    }
+
+    private void SetAlpha(SpriteRenderer sprite, float alpha)
+    {
+      sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, alpha);
+    }
+  }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// An empty class with no members or behaviour.
+/// </summary>
+public class NintendoSwitchUtils { }

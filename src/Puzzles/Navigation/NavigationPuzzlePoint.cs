@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Puzzles.Navigation {
+	public class NavigationPuzzlePoint : AbstractMonoBehaviour {
+
+	}
+}

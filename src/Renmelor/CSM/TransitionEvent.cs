@@ -1,0 +1,7 @@
+using UnityEngine.Events;
+
+namespace Renmelor.CSM
+{
+    [System.Serializable]
+    public class TransitionEvent : UnityEvent<TransitionEventInfo>{}
+}

@@ -1,0 +1,7 @@
+using Debug = UnityEngine.Debug;
+
+public static class ReviewManager {
+    public static void OpenReviewDialogue() {
+        Debug.Log($"[ReviewManager] Opening Review Dialogue");
+    }
+}

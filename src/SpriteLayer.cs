@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Sprite layer names in declared order, valued zero to three.
+/// </summary>
+public enum SpriteLayer {
+    Background,
+    Default,
+    Foreground,
+    Top,
+}
