@@ -46,7 +46,7 @@ public class ArrivalBehaviour
 		return _currentPosition;
 	}
 
-	public void Override(float? position, float? velocity)
+	public void Override(float? position, float? velocity = null)
 	{
 		if (position != null)
 		{

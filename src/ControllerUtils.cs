@@ -33,7 +33,8 @@ public class ControllerUtils
         Confirm,
         Back,
         Menu,
-        GamepadUp
+        GamepadUp,
+        None = -1
     }
 
     /// <summary>

@@ -140,5 +140,8 @@ public class CursorConfig : ScriptableObject
     
     private static CursorConfig _instance;
 
+    // Flash count for CursorManager.PlayAnimation on a powered press.
+    public const int PowerPressed = 2;
+
     private CursorDetails GetCursor(TemplateCursors template) => _templateCursors[(int) template];
 }

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using Puzzles.Art;
-using Puzzles.Tapestries;
 using Rewired;
 using Rewired.UI.ControlMapper;
-using RenmeVia.Extensions;
-using RenmeVia.Pooling;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
@@ -483,7 +480,7 @@ public class CursorManager : ControllerInputMonoBehaviour
         _cursor.PlayAnimation(_currentControllerCursor, flashCount);
     }
 
-    public void EnableControllerFreeCursor(CursorConfig.Cursors cursor, GraphicRaycaster graphicRaycaster)
+    public void EnableControllerFreeCursor(CursorConfig.Cursors cursor, GraphicRaycaster graphicRaycaster = null)
     {
         _graphicRaycaster = graphicRaycaster;
         _freeCursor = true;

@@ -261,7 +261,9 @@ public class GameCore : AbstractMonoBehaviour
 	{
 		Controller,
 		Touch,
-		Mouse
+		Mouse,
+		MouseKeyboard = Mouse,
+		GamePad = Controller
 	}
 
 	public static bool UsingController

@@ -8,7 +8,6 @@
  */
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static LevelManagerLevel;

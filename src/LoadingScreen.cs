@@ -69,8 +69,8 @@ public class LoadingScreen : AbstractMonoBehaviour
         // reference is set by the time the loader calls Setup.
         _canvas = GetComponent<Canvas>();
 
-        CanPause = true;
-        UpdateLayer = TimeManager.Layer.UI;
+        _ignoreGlobalTime = false;
+        _timeLayer = TimeManager.Layer.UI;
     }
 
     /// <summary>

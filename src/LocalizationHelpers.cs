@@ -31,7 +31,7 @@ public static class LocalizationHelpers
     /// Replaces each decimal digit of number.ToString() with the glyph in its case. Characters with
     /// no case, such as a leading minus sign, are left out.
     /// </summary>
-    public static string ToArabicNumeral(int number)
+    public static string ToArabicNumeral(this int number)
     {
         string output = "";
         string input = number.ToString();
@@ -58,7 +58,7 @@ public static class LocalizationHelpers
     /// Covers only 1 to 20. Zero, negative numbers and anything above 20 return an empty string,
     /// which GetLocalizedNumber passes on unchanged.
     /// </summary>
-    public static string ToChineseNumeral(int number)
+    public static string ToChineseNumeral(this int number)
     {
         string output = "";
         switch (number)

@@ -44,7 +44,7 @@ public static class MathUtils
     /// <returns></returns>
     public static float GetPercentage(float min, float max, float t) => (t - min) / (max - min);
 
-    public static float FrameLerp(float previousValue, float time, bool forward)
+    public static float FrameLerp(this float previousValue, float time, bool forward)
     {
         // The step is the share of the full 0-to-1 sweep covered this frame. With time 0.5 and a
         // 0.02 s frame, each call moves 0.04, so a full sweep takes 25 frames, and Clamp01 holds
@@ -68,7 +68,7 @@ public static class MathUtils
      new string[] {"", "C", "CC", "CCC", "CD", "D", "DC", "DCC", "DCCC", "CM"},
      new string[] {"", "M", "MM", "MMM"}};
 
-    public static string ToRoman(int number)
+    public static string ToRoman(this int number)
     {
         if ((number < 1))
             return "-";
@@ -110,7 +110,7 @@ public static class MathUtils
     /// Returns the total distance of a specified path.
     /// </summary>
     /// <returns></returns>
-    public static float GetPathDistance(Vector2[] path)
+    public static float GetPathDistance(this Vector2[] path)
     {
         float dis = 0;
         // Sums straight segment lengths between consecutive points, so fewer than two points give
@@ -124,7 +124,7 @@ public static class MathUtils
     /// Returns the total distance of a specified path.
     /// </summary>
     /// <returns></returns>
-    public static float GetPathDistance(Vector3[] path)
+    public static float GetPathDistance(this Vector3[] path)
     {
         float dis = 0;
         for (int i = 1; i < path.Length; i++)
@@ -138,7 +138,7 @@ public static class MathUtils
     /// <param name="path">The path.</param>
     /// <param name="t">The point [0, 1].</param>
     /// <returns></returns>
-    public static Vector2 GetPointAlongPath(Vector2[] path, float t)
+    public static Vector2 GetPointAlongPath(this Vector2[] path, float t)
     {
         // A t outside (0, 1) snaps to an end point before any measuring, and an empty path throws
         // here.
@@ -174,7 +174,7 @@ public static class MathUtils
     /// <param name="path">The path.</param>
     /// <param name="t">The point [0, 1].</param>
     /// <returns></returns>
-    public static Vector3 GetPointAlongPath(Vector3[] path, float t)
+    public static Vector3 GetPointAlongPath(this Vector3[] path, float t)
     {
         if (t <= 0)
             return path[0];

@@ -36,7 +36,7 @@ public class PlayerLevelData : ISerializationCallbackReceiver
 
 	public PlayerLevelData()
 	{
-		string id = LevelManager.Instance.Levels[0];
+		string id = LevelManager.Instance.Levels[0].LevelID;
 	}
 
 	public Level GetLevel(string id)

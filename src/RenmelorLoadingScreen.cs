@@ -163,7 +163,7 @@ public class RenmelorLoadingScreen : LoadingScreen
         }
         else
         {
-            ScreenOrientation orientation = currentLevel.Orientation;
+            ScreenOrientation orientation = (ScreenOrientation)currentLevel.Orientation;
             if (orientation != Screen.orientation)
             {
                 Screen.orientation = orientation;

@@ -216,7 +216,7 @@ public class TouchHintHelper
     private readonly AbstractMonoBehaviour _behaviour;
     public TouchHint TouchHint { get; }
 
-    public TouchHintHelper(AbstractMonoBehaviour behaviour, float deltaX, float deltaY, bool controllerSameDirection)
+    public TouchHintHelper(AbstractMonoBehaviour behaviour, float deltaX, float deltaY, bool controllerSameDirection = false)
     {
         _behaviour = behaviour;
 

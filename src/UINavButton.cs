@@ -106,7 +106,7 @@ public class UINavButton : AbstractNavButton
 	public override void AnchorToCameraBounds(ScreenAnchor.VerticalPosition v, ScreenAnchor.HorizontalPosition h)
 	{
 		Vector2 size = new Vector2(_rectTransform.GetWidth(), _rectTransform.GetHeight()) / 2f;
-		MinMax anchors = Anchors.MiddleCenter;
+		RektTransform.MinMax anchors = Anchors.MiddleCenter;
 		Vector2 pivot = new Vector2(0.5f, 0.5f);
 		Vector2 anchoredPosition = Vector3.zero;
 		if (v == ScreenAnchor.VerticalPosition.Top)

@@ -22,7 +22,11 @@ public enum NavButtonState
 	/// </summary>
 	Visible = 0,
 	Hidden = 100,
-	Disabled = 200
+	Disabled = 200,
+	Normal = Visible,
+	Invisible = Hidden,
+	Inactive = Hidden,
+	Navigated_Inactive = Visible
 }
 
 // How often to update buttons automatically

@@ -1,7 +1,6 @@
 using System.Collections;
 using Levels.Minigames;
 using Levels.Minigames.Food;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 

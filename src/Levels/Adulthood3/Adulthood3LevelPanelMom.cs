@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using Levels.Minigames;
 using Levels.Minigames.MomTalking;
-using UI;
-using UI.Screens;
 using UnityEngine;
 using UnityEngine.UI;
 

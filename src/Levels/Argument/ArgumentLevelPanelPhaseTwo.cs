@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Gamelogic.Utils;
-using NaughtyAttributes;
 using Puzzles.AIJigsaw;
 using Puzzles.Jigsaw;
 using UnityEngine;

@@ -1,7 +1,5 @@
-using Debugging;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.Timeline;
 
 namespace Levels.Clock
 {

@@ -1,4 +1,3 @@
-using Debugging;
 using Puzzles.Timeline;
 using System;
 using UnityEngine;

@@ -229,7 +229,7 @@ namespace Levels.End {
 
         private IEnumerator coroutine_TransitionToLargePolaroid() {
             foreach (MoveFromTo to in _polaroidObjects) {
-                StartCoroutine(to.coroutine_Show(2.5f, speedCurve: Easing.Type.SineOut));
+                StartCoroutine(to.coroutine_Show(2.5f, ease: Easing.Type.SineOut));
             }
             
             yield return new WaitForSeconds(2.5f);

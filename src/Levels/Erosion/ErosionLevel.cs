@@ -1,5 +1,4 @@
 using Levels.Minigames;
-using Levels.Minigames.Base.Slider;
 
 namespace Levels.Erosion
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using UnityEngine;
 using Puzzles.Jigsaw;
 using System.Collections.Generic;
-using UnityEngine.Timeline;
 
 namespace Levels.Fight
 {

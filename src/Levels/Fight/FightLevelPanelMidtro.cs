@@ -1,4 +1,3 @@
-using Levels.DefaultState;
 using UnityEngine;
 
 namespace Levels.Fight

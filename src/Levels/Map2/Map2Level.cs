@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Axis.Rewired;
 using System;
 using Puzzles.Photo;
 using System.Collections;

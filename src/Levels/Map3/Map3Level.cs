@@ -1,5 +1,4 @@
 using UnityEngine;
-using Axis.Rewired;
 using System;
 using System.Collections;
 using Puzzles.PhotoApp;

@@ -52,7 +52,7 @@ namespace Levels.MoveOn
         {
             base.Update();
 
-            if (ContentNodeState == State.Started)
+            if (ContentNodeState == ContentNode.State.Started)
             {
                 CheckComplete();
             }

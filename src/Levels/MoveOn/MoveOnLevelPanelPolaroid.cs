@@ -16,7 +16,7 @@ namespace Levels.MoveOn
         {
             base.LateUpdate();
 
-            if (ContentNodeState != State.Started)
+            if (ContentNodeState != ContentNode.State.Started)
             {
                 return;
             }
@@ -29,7 +29,7 @@ namespace Levels.MoveOn
 
         private void OnTouchEnd(TouchInfo touch)
         {
-            if (ContentNodeState == State.Started)
+            if (ContentNodeState == ContentNode.State.Started)
             {
                 CompleteContentNode();
             }

@@ -3,7 +3,6 @@ using System.Collections;
 using FMODUnity;
 using UnityEngine;
 using UnityEngine.UI;
-using Puzzles.Sequence;
 
 namespace Levels.MoveOn
 {

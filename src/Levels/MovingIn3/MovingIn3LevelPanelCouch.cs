@@ -1,5 +1,4 @@
 namespace Levels.MovingIn3 {
-    using Puzzles.Slide;
     using UnityEngine;
     using UnityEngine.Events;
 

@@ -76,16 +76,16 @@ namespace Levels.Together
 
       if (_isBeingPressed)
       {
-        _pressInfluence = MathUtils.FrameLerp(_pressInfluence, 0.1f, fast: true);
+        _pressInfluence = MathUtils.FrameLerp(_pressInfluence, 0.1f, forward: true);
         _rectTransform.localScale = Vector3.LerpUnclamped(_startScale, _startScale * 0.8f, Easing.Ease(Easing.Type.ExpoOut, 0f, 1f, _pressInfluence));
       }
       else
       {
-        _pressInfluence = MathUtils.FrameLerp(_pressInfluence, 0.8f, fast: false);
+        _pressInfluence = MathUtils.FrameLerp(_pressInfluence, 0.8f, forward: false);
         _rectTransform.localScale = Vector3.LerpUnclamped(_startScale, _startScale * 0.8f, Easing.Ease(Easing.Type.ElasticIn, 0f, 1f, _pressInfluence));
       }
 
-      _positionInfluence = MathUtils.FrameLerp(_positionInfluence, 0.3f, fast: _wasPressed);
+      _positionInfluence = MathUtils.FrameLerp(_positionInfluence, 0.3f, forward: _wasPressed);
       _rectTransform.anchoredPosition = Easing.Vector2Ease(Easing.Type.QuintIn, _startAnchorPosition, _outAnchoredPosition, _positionInfluence);
     }
 

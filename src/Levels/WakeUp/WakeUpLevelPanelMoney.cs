@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using MoreColors;
 using Levels.Minigames.Work;
 
 namespace Levels.WakeUp

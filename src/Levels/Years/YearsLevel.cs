@@ -1,9 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-using Core;
 using Levels.Minigames;
-using Levels.Origins;
 using UnityEngine.Rendering;
 using Levels.Minigames.AnalogClock;
 using System.Linq;

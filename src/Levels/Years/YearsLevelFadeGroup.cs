@@ -1,4 +1,3 @@
-using MoreColors;
 using System;
 using UnityEngine;
 

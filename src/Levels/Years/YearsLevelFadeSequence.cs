@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using MoreColors;
 using UnityEngine;
 using Levels.WakeUp;
 

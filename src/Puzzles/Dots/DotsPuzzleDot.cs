@@ -5,7 +5,6 @@
  * next index, this dot marks itself solved, ends its own drag and hands the touch on to that dot,
  * so one stroke can chain through the dots in order.
  */
-using ByteSheep.Events;
 
 using UnityEngine;
 

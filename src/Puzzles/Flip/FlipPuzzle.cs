@@ -20,7 +20,11 @@ namespace Puzzles.Flip
         {
             Manual,
             Automatic,
+            Krish = Automatic,
+            Florence = Manual,
         }
+
+        public static class Pieces { public const Side Him = Side.Krish; }
 
         /// <summary>
         /// The manual flap's absolute Rotation must pass 50 before the interaction event fires.

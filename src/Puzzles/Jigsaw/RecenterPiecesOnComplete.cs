@@ -10,7 +10,6 @@ using UnityEngine;
 
 using Puzzles.Jigsaw;
 
-using ByteSheep.Events;
 
 namespace Puzzles.Jigsaw
 {

@@ -288,7 +288,7 @@ namespace Puzzles.Math
 			if (!_isSolved)
 			{
 				EnableInput();
-				RunDelayed(() =>
+				this.RunDelayed(() =>
 				           {
 					           _selectionBorder.gameObject.SetActive(ControllerInputEnabled);
 					           _controllerLocked = false;

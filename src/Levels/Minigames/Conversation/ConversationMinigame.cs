@@ -2,9 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Core;
-using Levels.Dates;
-using Levels.Origins;
 
 
 namespace Levels.Minigames.Conversation

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using RektTransform;
 
-using Core;
 
 
 namespace Levels.Minigames.Conversation

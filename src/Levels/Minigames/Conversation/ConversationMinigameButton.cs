@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Core;
 
 
 namespace Levels.Minigames.Conversation

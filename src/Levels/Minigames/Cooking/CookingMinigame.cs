@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-using Core;
 
 
 namespace Levels.Minigames.Cooking

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-using Core;
 using FMODUnity;
-using Levels.Review;
 
 namespace Levels.Minigames.Dial
 {

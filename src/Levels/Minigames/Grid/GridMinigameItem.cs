@@ -346,7 +346,7 @@ namespace Levels.Minigames.Grid
 			PlacedState.sortingOrder = sortingOrder;
 		}
 
-		public void SetPlacedPropertiesInstantly(Vector3 position, float scale, int sortingOrder)
+		public void SetPlacedPropertiesInstantly(Vector3 position, float scale, int sortingOrder = 0)
 		{
 			SetPlacedProperties(position, scale, sortingOrder);
 

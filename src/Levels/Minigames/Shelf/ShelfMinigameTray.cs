@@ -1,4 +1,3 @@
-using HandmadeEngine;
 using UnityEngine;
 
 namespace Levels.Minigames.Shelf
@@ -59,7 +58,7 @@ namespace Levels.Minigames.Shelf
 			if (item.IsBeingTouched) return;
 		}
 
-		public void Setup(bool enabled, bool showStorage, int slotCount, ShelfMinigameItem[] trayedItems)
+		public void Setup(bool enabled, bool showStorage, int slotCount, params ShelfMinigameItem[] trayedItems)
 		{
 			IsVisible = enabled;
 			IsStorageVisible = showStorage;

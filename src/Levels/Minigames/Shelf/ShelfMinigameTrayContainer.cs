@@ -1,5 +1,4 @@
 using System.Collections;
-using HandmadeEngine;
 using UnityEngine;
 
 namespace Levels.Minigames.Shelf

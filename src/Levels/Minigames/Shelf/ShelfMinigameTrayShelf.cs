@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using HandmadeEngine;
 using UnityEngine;
 
 namespace Levels.Minigames.Shelf

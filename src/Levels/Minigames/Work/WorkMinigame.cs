@@ -1,4 +1,4 @@
-using Contraptions;
+using RektTransform;
 using System;
 using System.Collections;
 using System.Collections.Generic;

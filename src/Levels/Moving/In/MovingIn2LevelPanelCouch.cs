@@ -1,5 +1,4 @@
 namespace Levels.Moving.In {
-    using Puzzles.Slide;
     using UnityEngine;
     using UnityEngine.Events;
     using System.Collections;

@@ -1,5 +1,4 @@
 using RektTransform;
-using UI;
 using UnityEngine;
 
 namespace Levels.Shared.Argument {

@@ -1,0 +1,56 @@
+// Stand-in for I2 Localization's Localize component (I2.Loc): writes its term's translation, with prefix, suffix and parameters, into the text component beside it (Text, TextMesh: the first with a settable text).
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace I2.Loc
+{
+	public class Localize : MonoBehaviour
+	{
+		internal static readonly HashSet<Localize> Active = new HashSet<Localize>();
+		public string mTerm = "";
+		public string TermPrefix = "";
+		public string TermSuffix = "";
+
+		public string Term
+		{
+			get { return mTerm; }
+			set { SetTerm(value); }
+		}
+
+		public void SetTerm(string primary)
+		{
+			if (!string.IsNullOrEmpty(primary)) mTerm = primary;
+			OnLocalize(true);
+		}
+
+		public void OnLocalize(bool Force = false)
+		{
+			if (string.IsNullOrEmpty(mTerm)) return;
+			string text = LocalizationManager.GetTermTranslation(mTerm);
+			foreach (ILocalizationParamsManager manager in GetComponents<LocalizationParamsManager>())
+			{
+				text = LocalizationParamsManager.ApplyParameters(text, manager);
+			}
+			text = TermPrefix + text + TermSuffix;
+			foreach (Component target in GetComponents<Component>())
+			{
+				PropertyInfo property = target.GetType().GetProperty("text", typeof(string));
+				if (property == null || !property.CanWrite) continue;
+				property.SetValue(target, text);
+				return;
+			}
+		}
+
+		void OnEnable()
+		{
+			Active.Add(this);
+			OnLocalize();
+		}
+
+		void OnDisable()
+		{
+			Active.Remove(this);
+		}
+	}
+}

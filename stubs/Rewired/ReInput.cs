@@ -1,0 +1,27 @@
+// Stand-in for Rewired (namespace Rewired): ReInput is ready with one player and no controller attached.
+using System.Collections.Generic;
+
+namespace Rewired
+{
+	public static class ReInput
+	{
+		public static bool isReady => true;
+		public static PlayerHelper players { get; } = new PlayerHelper();
+		public static ControllerHelper controllers { get; } = new ControllerHelper();
+
+		public sealed class PlayerHelper
+		{
+			readonly List<Player> _players = new List<Player> { new Player() };
+
+			public int playerCount => _players.Count;
+
+			public Player GetPlayer(int playerId) => playerId >= 0 && playerId < _players.Count ? _players[playerId] : null;
+		}
+
+		public sealed class ControllerHelper
+		{
+			public int joystickCount => StandInInput.Joysticks.Count;
+			public IList<Joystick> Joysticks => StandInInput.Joysticks;
+		}
+	}
+}

@@ -1,0 +1,114 @@
+// Stand-in for Unity UI (UnityEngine.UI): layout components, CanvasScaler, Mask and the mesh effects hold their values; no layout pass runs.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class LayoutElement : UIBehaviour
+	{
+		[field: SerializeField] public bool ignoreLayout { get; set; }
+		[field: SerializeField] public float minWidth { get; set; } = -1;
+		[field: SerializeField] public float minHeight { get; set; } = -1;
+		[field: SerializeField] public float preferredWidth { get; set; } = -1;
+		[field: SerializeField] public float preferredHeight { get; set; } = -1;
+		[field: SerializeField] public float flexibleWidth { get; set; } = -1;
+		[field: SerializeField] public float flexibleHeight { get; set; } = -1;
+		[field: SerializeField] public int layoutPriority { get; set; } = 1;
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public abstract class LayoutGroup : UIBehaviour
+	{
+		[field: SerializeField] public RectOffset padding { get; set; } = new RectOffset();
+		[field: SerializeField] public TextAnchor childAlignment { get; set; }
+	}
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		[field: SerializeField] public float spacing { get; set; }
+		[field: SerializeField] public bool childForceExpandWidth { get; set; } = true;
+		[field: SerializeField] public bool childForceExpandHeight { get; set; } = true;
+		[field: SerializeField] public bool childControlWidth { get; set; } = true;
+		[field: SerializeField] public bool childControlHeight { get; set; } = true;
+	}
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
+		public enum Axis { Horizontal, Vertical }
+		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+		[field: SerializeField] public Vector2 cellSize { get; set; } = new Vector2(100, 100);
+		[field: SerializeField] public Vector2 spacing { get; set; }
+		[field: SerializeField] public Corner startCorner { get; set; }
+		[field: SerializeField] public Axis startAxis { get; set; }
+		[field: SerializeField] public Constraint constraint { get; set; }
+		[field: SerializeField] public int constraintCount { get; set; } = 2;
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public class ContentSizeFitter : UIBehaviour
+	{
+		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		[field: SerializeField] public FitMode horizontalFit { get; set; }
+		[field: SerializeField] public FitMode verticalFit { get; set; }
+	}
+
+	public static class LayoutRebuilder
+	{
+		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+		public static void MarkLayoutForRebuild(RectTransform rect) { }
+	}
+
+	// Sets the scale factor of its root screen-space canvas from the screen size each frame.
+	[RequireComponent(typeof(Canvas))]
+	public class CanvasScaler : UIBehaviour
+	{
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+		[field: SerializeField] public ScaleMode uiScaleMode { get; set; }
+		[field: SerializeField] public float scaleFactor { get; set; } = 1;
+		[field: SerializeField] public float referencePixelsPerUnit { get; set; } = 100;
+		[field: SerializeField] public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+		[field: SerializeField] public ScreenMatchMode screenMatchMode { get; set; }
+		[field: SerializeField] public float matchWidthOrHeight { get; set; }
+
+		protected override void OnEnable() { base.OnEnable(); Handle(); }
+		protected virtual void Update() { Handle(); }
+		protected virtual void Handle()
+		{
+			Canvas c = GetComponent<Canvas>();
+			if (c == null || !c.isRootCanvas || c.renderMode == RenderMode.WorldSpace) return;
+			float sf = uiScaleMode == ScaleMode.ConstantPixelSize ? scaleFactor : 1;
+			if (uiScaleMode == ScaleMode.ScaleWithScreenSize)
+			{
+				float w = Screen.width / referenceResolution.x, h = Screen.height / referenceResolution.y;
+				sf = screenMatchMode == ScreenMatchMode.Expand ? Mathf.Min(w, h) : screenMatchMode == ScreenMatchMode.Shrink ? Mathf.Max(w, h)
+					: Mathf.Pow(2, Mathf.Lerp(Mathf.Log(w, 2), Mathf.Log(h, 2), matchWidthOrHeight));
+			}
+			if (c.scaleFactor != sf) c.scaleFactor = sf;
+			c.referencePixelsPerUnit = referencePixelsPerUnit;
+		}
+	}
+
+	// Raycasts through a mask only hit inside its rect.
+	[RequireComponent(typeof(RectTransform))]
+	public class Mask : UIBehaviour, ICanvasRaycastFilter
+	{
+		[field: SerializeField] public bool showMaskGraphic { get; set; } = true;
+		public RectTransform rectTransform => transform as RectTransform;
+		public Graphic graphic => GetComponent<Graphic>();
+		public virtual bool MaskEnabled() => IsActive() && graphic != null;
+		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => !isActiveAndEnabled || RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
+	}
+
+	public abstract class BaseMeshEffect : UIBehaviour
+	{
+		public Graphic graphic => GetComponent<Graphic>();
+	}
+	public class Shadow : BaseMeshEffect
+	{
+		[field: SerializeField] public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
+		[field: SerializeField] public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
+		[field: SerializeField] public bool useGraphicAlpha { get; set; } = true;
+	}
+	public class Outline : Shadow { }
+}
