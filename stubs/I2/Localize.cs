@@ -1,7 +1,7 @@
-// Stand-in for I2 Localization's Localize component (I2.Loc): writes its term's translation, with prefix, suffix and parameters, into the text component beside it (Text, TextMesh: the first with a settable text).
+// Stand-in for I2 Localization's Localize component (I2.Loc): writes its term's translation, with prefix, suffix and parameters, into the Text or TextMesh beside it.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace I2.Loc
 {
@@ -33,13 +33,14 @@ namespace I2.Loc
 				text = LocalizationParamsManager.ApplyParameters(text, manager);
 			}
 			text = TermPrefix + text + TermSuffix;
-			foreach (Component target in GetComponents<Component>())
+			Text uiText = GetComponent<Text>();
+			if (uiText != null)
 			{
-				PropertyInfo property = target.GetType().GetProperty("text", typeof(string));
-				if (property == null || !property.CanWrite) continue;
-				property.SetValue(target, text);
+				uiText.text = text;
 				return;
 			}
+			TextMesh textMesh = GetComponent<TextMesh>();
+			if (textMesh != null) textMesh.text = text;
 		}
 
 		void OnEnable()

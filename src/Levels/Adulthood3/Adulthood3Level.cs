@@ -106,7 +106,7 @@ namespace Levels.Adulthood3
 
                 if (panel.ClockTime.enabled)
                 {
-                    if (transitionInfo.properties.type == TransitionCoroutine.Type.Pan)
+                    if (transitionInfo.properties.type == TransitionProperties.Type.Pan)
                     {
                         var transition = transitionInfo.properties.GetTransition() as PanTransition;
                         byte hour = (byte)panel.ClockTime.value.x;

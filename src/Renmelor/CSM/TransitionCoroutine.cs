@@ -1,7 +1,0 @@
-namespace Renmelor.CSM
-{
-	// The former name of TransitionProperties; TransitionCoroutine.Type is its Type.
-	public class TransitionCoroutine : TransitionProperties
-	{
-	}
-}
