@@ -102,8 +102,7 @@ namespace UnityEngine
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
+			Mesh.AddPrimitive(go, type);
 			return go;
 		}
 	}

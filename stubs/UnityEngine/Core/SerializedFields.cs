@@ -72,7 +72,7 @@ namespace UnityEngine
 				foreach (Component x in go._components.ToArray()) FillPlaceholders(x, depth + 1);
 				return c;
 			}
-			try { Object a = (Object)Activator.CreateInstance(t, true); a.name = fieldName; return a; }
+			try { Object a = (Object)Activator.CreateInstance(t, true); a.name = fieldName; ApplyDefaults(a); return a; }
 			catch { return null; }
 		}
 

@@ -92,6 +92,7 @@ namespace UnityEngine.EventSystems
 
 		protected override void OnEnable() { base.OnEnable(); _systems.Add(this); }
 		protected override void OnDisable() { _systems.Remove(this); base.OnDisable(); }
+		protected virtual void Update() { if (current == this) PointerInput.Process(this); }
 
 		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
