@@ -117,8 +117,20 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(target.GetType()))
 			{
 				string key = f.Name.StartsWith("<") ? f.Name.Substring(1, f.Name.IndexOf('>') - 1) : f.Name;
-				if (json.TryGetProperty(key, out JsonElement e)) f.SetValue(target, Read(e, f.FieldType, f.GetValue(target)));
+				if (!json.TryGetProperty(key, out JsonElement e)) continue;
+				if (target is Component owner && typeof(Component).IsAssignableFrom(f.FieldType) && e.ValueKind == JsonValueKind.Array)
+					f.SetValue(target, Child(owner, key, e.EnumerateArray().Select(x => x.GetString()).ToArray(), f.FieldType));
+				else f.SetValue(target, Read(e, f.FieldType, f.GetValue(target)));
 			}
+		}
+
+		/// <summary>A child object of a prefab, written in its data file as the names of the components it carries.</summary>
+		private static Component Child(Component owner, string name, string[] components, Type fieldType)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(owner.transform, false);
+			foreach (string c in components) go.AddComponent(AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(c)).First(x => x != null));
+			return go.GetComponent(fieldType);
 		}
 
 		private static object Read(JsonElement e, Type t, object existing)
