@@ -146,7 +146,7 @@ public static class PunkPlayerPrefs {
                 }
                 Loaded[hash] = value;
             }
-        } catch (ArgumentOutOfRangeException e) { Debug.LogError($"[PunkPlayerPrefs] {e}"); }
+        } catch (ArgumentException e) { Debug.LogError($"[PunkPlayerPrefs] {e}"); }
     }
 
     private static bool SaveFileData(byte[] byteArray) {

@@ -136,7 +136,11 @@ namespace UnityEngine
 			try { build(); }
 			finally { _suspended--; }
 			List<GameObject> made = _objects.Skip(before).Where(g => g).ToList();
-			foreach (GameObject g in made) foreach (Component c in g._components.ToArray()) SerializedFields.FillPlaceholders(c, 0);
+			int built = _objects.Count;
+			_suspended++;
+			try { foreach (GameObject g in made) foreach (Component c in g._components.ToArray()) SerializedFields.FillPlaceholders(c, 0); }
+			finally { _suspended--; }
+			made = _objects.Skip(built).Where(g => g).Concat(made).ToList();
 			if (_suspended == 0) foreach (GameObject g in made) if (g.activeInHierarchy) foreach (Component c in g._components.ToArray()) Awaken(c);
 		}
 
@@ -266,7 +270,7 @@ namespace UnityEngine
 		#endregion
 
 		#region Player loop
-		/// <summary>Runs one frame: FixedUpdate, Start, Update, coroutines, scene loads, LateUpdate, end-of-frame coroutines, then destruction.</summary>
+		/// <summary>Runs one frame: FixedUpdate, Start, Update, coroutines, scene loads, LateUpdate, OnPostRender of camera objects, end-of-frame coroutines, then destruction.</summary>
 		public static void Frame()
 		{
 			Time.Advance(FrameStep);
@@ -278,6 +282,7 @@ namespace UnityEngine
 			StepCoroutines(Coroutine.Phase.Update);
 			ProgressLoads();
 			ForEach(b => Call(b, "LateUpdate"));
+			ForEach(b => { if (Method(b.GetType(), "OnPostRender") != null && b.GetComponent<Camera>() is Camera cam && cam.enabled) Call(b, "OnPostRender"); });
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			foreach (var d in _destroyQueue.ToList()) if (d.time <= Time.time) { _destroyQueue.Remove(d); DestroyNow(d.obj); }
 		}

@@ -31,6 +31,8 @@ namespace UnityEngine.EventSystems
 			{
 				ExecuteEvents.ExecuteHierarchy(data.pointerEnter, data, ExecuteEvents.pointerExitHandler);
 				data.pointerEnter = current;
+				data.hovered.Clear();
+				for (Transform t = current != null ? current.transform : null; t != null; t = t.parent) data.hovered.Add(t.gameObject);
 				ExecuteEvents.ExecuteHierarchy(current, data, ExecuteEvents.pointerEnterHandler);
 			}
 			if (pressed)
