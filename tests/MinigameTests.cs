@@ -2,23 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Levels.Adulthood3;
-using Levels.Minigames;
 using Levels.Minigames.AnalogClock;
 using Levels.Minigames.Conversation;
 using Levels.Minigames.Cooking;
 using Levels.Minigames.Dial;
-using Levels.Minigames.MomTalking;
-using Levels.Minigames.Painting;
-using Levels.Minigames.PhoneAnswering;
-using Levels.Minigames.Sexytime;
-using Levels.Minigames.Shelf;
-using Levels.Minigames.Texting;
-using Levels.Minigames.Toothbrush;
 using Levels.Minigames.Dialing;
 using Levels.Minigames.Food;
 using Levels.Minigames.Grid;
+using Levels.Minigames.MomTalking;
+using Levels.Minigames.Painting;
+using Levels.Minigames.PhoneAnswering;
 using Levels.Minigames.Push;
+using Levels.Minigames.Sexytime;
+using Levels.Minigames.Shelf;
 using Levels.Minigames.Social;
+using Levels.Minigames.Texting;
+using Levels.Minigames.Toothbrush;
 using Levels.Minigames.Work;
 using PunkAchievements;
 using UnityEngine;
@@ -86,6 +85,7 @@ public class MinigameTests : TestBase
 
 	private static Vector2 ToScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
+	/// <summary>Presses at the first point (offset from the centre) and moves through the others, still pressed.</summary>
 	private static void Stroke(params Vector2[] points)
 	{
 		PointerDown(Centre + points[0]);
@@ -245,7 +245,7 @@ public class MinigameTests : TestBase
 	}
 
 	[Fact]
-	public void G14_LikingACardDealsTheNextAndNeverReblogging_UnlocksInfluencer()
+	public void G14_LikingACardDealsTheNextAndNeverRebloggingUnlocksInfluencer()
 	{
 		SocialMinigame game = Make<SocialMinigame>(g =>
 		{
