@@ -418,7 +418,7 @@ public class MinigameTests : TestBase
 		SliderMinigame slider = Make<SliderMinigame>(s => { Set(s, "_handleInput", handle); Set(s, "_length", 1f); });
 		Frames(1);
 
-		Stroke(Vector2.zero, new Vector2(unit * 0.5f, 0));
+		Stroke(new Vector2(unit * 0.25f, 0), new Vector2(unit * 0.75f, 0)); // grabbed off-centre: moves by the drag, doesn't jump
 		Assert.InRange(slider.Value, 0.4f, 0.5f); // from where the drag began
 		PointerUp();
 		Seconds(3);
