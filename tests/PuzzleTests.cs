@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using Puzzles.AIJigsaw;
 using Puzzles.Art;
 using Puzzles.Box;
 using Puzzles.Dial;
 using Puzzles.Dots;
 using Puzzles.Flip;
 using Puzzles.Jigsaw;
+using Puzzles.Math;
+using Puzzles.Photo;
 using Puzzles.Polaroid;
 using Puzzles.Push;
 using Puzzles.Swapping;
@@ -19,6 +22,11 @@ using Xunit;
 public class PuzzleTests : TestBase
 {
 	private Camera _cam;
+
+	public PuzzleTests()
+	{
+		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+	}
 
 	#region Helpers
 	/// <summary>A puzzle scene's input: event system, the touch input manager and the level camera looking down z at the origin.</summary>
@@ -98,7 +106,7 @@ public class PuzzleTests : TestBase
 	#endregion
 
 	#region P1 Jigsaw
-	private JigsawPuzzle Jigsaw(Vector3 loose)
+	private JigsawPuzzle Jigsaw(Vector3 loose, bool floating = false)
 	{
 		World();
 		JigsawPuzzle puzzle = null;
@@ -108,7 +116,9 @@ public class PuzzleTests : TestBase
 			JigsawPuzzlePiece fixedPiece = Piece<JigsawPuzzlePiece>(go.transform, Vector3.zero);
 			JigsawPuzzlePiece loosePiece = Piece<JigsawPuzzlePiece>(go.transform, loose);
 			Set(loosePiece, "_solutionOffset", new Vector3(1, 0, 0));
+			if (floating) loosePiece.gameObject.AddComponent<FloatingPieceBehaviour>();
 			puzzle = go.AddComponent<JigsawPuzzle>();
+			puzzle.mergingEnabled = puzzle.requireMerged = floating;
 			puzzle.limitPiecesToBounds = false;
 			Set(puzzle, "_pieces", new[] { fixedPiece, loosePiece });
 		});
@@ -136,6 +146,51 @@ public class PuzzleTests : TestBase
 		Frames(30);
 		Assert.Equal(0, completed());
 		Assert.False(puzzle.Pieces[1].IsSolved);
+	}
+
+	[Fact]
+	public void P1_ADriftingPieceStopsDriftingOnceJoinedToItsFixedNeighbour()
+	{
+		JigsawPuzzle puzzle = Jigsaw(new Vector3(2, 3, 0), true);
+		JigsawPuzzlePiece drifting = puzzle.Pieces[1];
+		Func<int> completed = Completions(puzzle);
+		Assert.True(drifting.overrideSnapToPosition.enabled);
+		DragWorld(new Vector3(2, 3, 0), new Vector3(1.05f, 0.05f, 0));
+		Frames(30);
+		Assert.False(drifting.overrideSnapToPosition.enabled);
+		Assert.Equal(puzzle.Pieces[0], drifting.Parent);
+		Assert.Equal(1, completed());
+	}
+
+	[Fact]
+	public void P1_TheAIOpponentSolvesItsJigsawPieceByPiece()
+	{
+		AIJigsawPuzzle ai = null;
+		Engine.Build(() =>
+		{
+			ai = new GameObject("AI").AddComponent<AIJigsawPuzzle>();
+			AIJigsawPuzzlePiece[] pieces = new AIJigsawPuzzlePiece[2];
+			for (int i = 0; i < 2; i++)
+			{
+				pieces[i] = Child<MeshRenderer>(ai.transform, new Vector3(i * 3, 3, 0), "Piece").gameObject.AddComponent<AIJigsawPuzzlePiece>();
+				Set(pieces[i], "_solutionPosition", Child<Transform>(pieces[i].transform, new Vector3(-i, 0, 0), "Solution"));
+			}
+			Set(ai, "_pieces", pieces);
+			Set(ai, "_easing", AnimationCurve.Linear(0, 0, 1, 1));
+		});
+		Frames(1);
+		int completed = 0;
+		ai.OnPuzzleCompleteEvent += p => completed++;
+		ai.gameObject.SetActive(true);
+		ai.StartCoroutine(ai.coroutine_Show());
+		Seconds(0.5f);
+		ai.Solve();
+		Seconds(0.6f);
+		Assert.Equal(1, Array.FindAll(ai.Pieces, p => p.IsSolved).Length);
+		Assert.Equal(0, completed);
+		Seconds(0.6f);
+		Assert.Equal(1, completed);
+		Assert.Equal(new Vector3(1, 0, 0), Array.Find(ai.Pieces, p => p.name == "Piece" && p.transform.GetChild(0).localPosition.x < 0).transform.localPosition);
 	}
 	#endregion
 
@@ -187,7 +242,7 @@ public class PuzzleTests : TestBase
 		Frames(1);
 		Func<int> completed = Completions(puzzle);
 		Drag(At(new Vector3(1, 0, 0)), At(new Vector3(2.5f, 0, 0)), 3);
-		Seconds(2);
+		Seconds(4);
 		Assert.Equal(0, completed());
 		Drag(At(new Vector3(-1, 0, 0)), At(new Vector3(-2.5f, 0, 0)), 3);
 		Seconds(3);
@@ -406,6 +461,75 @@ public class PuzzleTests : TestBase
 		Assert.Equal(0, completed());
 		for (int i = 0; i < 4; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 1 : -1, 1, 0)));
 		PointerUp();
+		Assert.Equal(1, completed());
+	}
+
+	[Fact]
+	public void P11_TappingTheDotThenShakingThePhotoDevelopsAndSolvesIt()
+	{
+		World();
+		PhotoPuzzle puzzle = null;
+		Engine.Build(() =>
+		{
+			puzzle = new GameObject("Photo").AddComponent<PhotoPuzzle>();
+			Set(puzzle, "_polaroid", Child<CanvasGroup>(puzzle.transform, Vector3.zero, "Polaroid").gameObject.AddComponent<PhotoPuzzlePolaroid>());
+			Set(puzzle, "_touchable", Piece<Touchable>(puzzle.transform, new Vector3(0, 1, 0), "Touch"));
+			Set(puzzle, "_dot", Piece<UISimpleButton>(puzzle.transform, new Vector3(0, -3, 0), "Dot"));
+		});
+		Frames(1);
+		Func<int> completed = Completions(puzzle);
+		Tap(At(new Vector3(0, -3, 0)));
+		Seconds(1);
+		PointerDown(At(new Vector3(0, 1, 0)));
+		for (int i = 0; i < 10; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 1, 0)));
+		Assert.Equal(0, completed());
+		for (int i = 0; i < 12; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 1, 0)));
+		PointerUp();
+		Frames(1);
+		Assert.Equal(1, completed());
+	}
+
+	[Fact]
+	public void P8_DroppingTheMissingTermOnTheAnswerSolvesTheMathPuzzleAndAWrongOneDoesNot()
+	{
+		World();
+		MathPuzzle puzzle = null;
+		Engine.Build(() =>
+		{
+			Canvas canvas = WorldCanvas();
+			RectTransform grid = Rect(canvas.transform, new Vector3(0, -2, 0), 2, "Grid");
+			grid.gameObject.AddComponent<CanvasGroup>();
+			GridLayoutGroup layout = grid.gameObject.AddComponent<GridLayoutGroup>();
+			layout.cellSize = new Vector2(0.4f, 0.4f);
+			layout.spacing = new Vector2(0.1f, 0.1f);
+			layout.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+			layout.constraintCount = 4;
+			RectTransform template = Rect(grid, grid.position, 0.4f, "Template");
+			MathPuzzlePiece piece = template.gameObject.AddComponent<MathPuzzlePiece>();
+			Set(piece, "_targets", new Graphic[] { template.gameObject.AddComponent<Image>() });
+			Set(piece, "_text", Rect(template, template.position, 0.4f, "Text").gameObject.AddComponent<Text>());
+			puzzle = Rect(canvas.transform, Vector3.zero, 1, "Math").gameObject.AddComponent<MathPuzzle>();
+			Set(puzzle, "_pieceTemplate", piece);
+			Set(puzzle, "_answerField", Rect(canvas.transform, new Vector3(0, 2, 0), 0.5f, "Answer").gameObject.AddComponent<Image>());
+			Set(puzzle, "_firstTermLabel", Rect(canvas.transform, new Vector3(-1, 3, 0), 0.4f, "First").gameObject.AddComponent<Text>());
+			Set(puzzle, "_solutionLabel", Rect(canvas.transform, new Vector3(1, 3, 0), 0.4f, "Solution").gameObject.AddComponent<Text>());
+			Set(puzzle, "_isFirstPuzzle", true);
+			Set(puzzle, "_isFinalPuzzle", true);
+		});
+		Frames(2);
+		puzzle.StartPuzzle();
+		Seconds(1.5f);
+		Func<int> completed = Completions(puzzle);
+		int first = int.Parse(Get<Text>(puzzle, "_firstTermLabel").text.TrimEnd('+', ' '));
+		string missing = (int.Parse(Get<Text>(puzzle, "_solutionLabel").text.TrimStart('=', ' ')) - first).ToString();
+		MathPuzzlePiece[] pieces = puzzle.GetComponentInParent<Canvas>().GetComponentsInChildren<MathPuzzlePiece>();
+		MathPuzzlePiece wrong = Array.Find(pieces, p => Get<Text>(p, "_text").text != missing);
+		DragWorld(wrong.transform.position, new Vector3(0, 2, 0));
+		Seconds(1);
+		Assert.True(puzzle.GotWrong);
+		Assert.Equal(0, completed());
+		DragWorld(Array.Find(pieces, p => Get<Text>(p, "_text").text == missing).transform.position, new Vector3(0, 2, 0));
+		Frames(1);
 		Assert.Equal(1, completed());
 	}
 }

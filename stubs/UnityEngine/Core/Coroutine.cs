@@ -59,6 +59,7 @@ namespace UnityEngine
 		private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		private object _wait;
 		private float _waitUntil;
+		private int _yieldFrame;
 		internal IEnumerator Routine { get; }
 		internal string MethodName { get; set; }
 		internal bool Done { get; private set; }
@@ -80,7 +81,7 @@ namespace UnityEngine
 		{
 			switch (_wait)
 			{
-				case null: return phase == Phase.Update;
+				case null: return phase == Phase.Update && Time.frameCount > _yieldFrame;
 				case WaitForSeconds w: return phase == Phase.Update && Time.time >= _waitUntil;
 				case WaitForEndOfFrame _: return phase == Phase.EndOfFrame;
 				case WaitForFixedUpdate _: return phase == Phase.Fixed;
@@ -114,6 +115,7 @@ namespace UnityEngine
 				object current = top.Current;
 				if (current is IEnumerator nested) { _stack.Push(nested); continue; }
 				_wait = current;
+				_yieldFrame = Time.frameCount;
 				if (current is WaitForSeconds w) _waitUntil = Time.time + w._seconds;
 				return;
 			}

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI (UnityEngine.UI): layout components, CanvasScaler, Mask and the mesh effects hold their values; no layout pass runs.
+// Stand-in for Unity UI (UnityEngine.UI): layout components, CanvasScaler, Mask and the mesh effects hold their values; only the grid lays out its children (from the upper left, row by row).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -42,6 +42,22 @@ namespace UnityEngine.UI
 		[field: SerializeField] public Axis startAxis { get; set; }
 		[field: SerializeField] public Constraint constraint { get; set; }
 		[field: SerializeField] public int constraintCount { get; set; } = 2;
+
+		protected virtual void LateUpdate()
+		{
+			RectTransform rt = (RectTransform)transform;
+			Vector2 step = cellSize + spacing;
+			int columns = constraint == Constraint.FixedColumnCount ? constraintCount : Mathf.Max(1, Mathf.FloorToInt((rt.rect.width - padding.horizontal + spacing.x) / step.x));
+			int i = 0;
+			for (int c = 0; c < rt.childCount; c++)
+			{
+				if (!(rt.GetChild(c) is RectTransform child) || !child.gameObject.activeSelf) continue;
+				child.anchorMin = child.anchorMax = new Vector2(0, 1);
+				child.sizeDelta = cellSize;
+				child.anchoredPosition = new Vector2(padding.left + i % columns * step.x + cellSize.x * child.pivot.x, -padding.top - i / columns * step.y - cellSize.y * (1 - child.pivot.y));
+				i++;
+			}
+		}
 	}
 
 	[RequireComponent(typeof(RectTransform))]
