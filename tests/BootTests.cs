@@ -22,14 +22,6 @@ public class BootTests : TestBase
 		base.Dispose();
 	}
 
-	// Drops what the save store and the data singletons hold, as quitting and starting the game again would.
-	static void NewRun()
-	{
-		((IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-		ResetStatic(typeof(PunkPlayerPrefs), "_hasLoaded");
-		foreach (Type t in new[] { typeof(PlayerData), typeof(SettingsData), typeof(CollageData) }) ResetStatic(t, "_data");
-	}
-
 	// scene_start's BundleManager, with asset bundles disabled as on the stand-in.
 	static void DisabledBundles()
 	{

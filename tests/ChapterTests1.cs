@@ -10,10 +10,6 @@ public class ChapterTests1 : TestBase
 {
 	public ChapterTests1()
 	{
-		typeof(PunkPlayerPrefs).GetField("_hasLoaded", BF.Static | BF.NonPublic).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BF.Static | BF.NonPublic).GetValue(null)).Clear();
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", BF.Static | BF.NonPublic).SetValue(null, false);
-		ResetStatic(typeof(PlayerData), "_data");
 		MenuScene.StartOnChapters = false;
 	}
 

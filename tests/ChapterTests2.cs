@@ -24,14 +24,6 @@ using BF = System.Reflection.BindingFlags;
 
 public class ChapterTests2 : TestBase
 {
-	public ChapterTests2()
-	{
-		typeof(PunkPlayerPrefs).GetField("_hasLoaded", BF.Static | BF.NonPublic).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BF.Static | BF.NonPublic).GetValue(null)).Clear();
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", BF.Static | BF.NonPublic).SetValue(null, false);
-		ResetStatic(typeof(PlayerData), "_data");
-		ResetStatic(typeof(CollageData), "_data");
-	}
 
 	#region Chapter set-up
 	/// <summary>Loads the chapter's scene after boot's touch input: main camera, level camera and the level object, filled by build before they wake.</summary>

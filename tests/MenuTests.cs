@@ -13,8 +13,6 @@ public class MenuTests : TestBase
 {
 	private MenuScene _menu;
 
-	public MenuTests() { NewRun(); }
-
 	public override void Dispose()
 	{
 		LocalizationManager.CurrentLanguage = "English";
@@ -24,17 +22,6 @@ public class MenuTests : TestBase
 	}
 
 	#region Helpers
-	/// <summary>Forgets the loaded save, settings and caches, as a new run of the program would.</summary>
-	private static void NewRun()
-	{
-		typeof(PunkPlayerPrefs).GetField("_hasLoaded", BF.Static | BF.NonPublic).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BF.Static | BF.NonPublic).GetValue(null)).Clear();
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", BF.Static | BF.NonPublic).SetValue(null, false);
-		ResetStatic(typeof(PlayerData), "_data");
-		ResetStatic(typeof(SettingsData), "_data");
-		ResetStatic(typeof(ResolutionManager), "_instance");
-	}
-
 	private static bool RunUntilScene(string name) => Engine.RunUntil(() => SceneManager.GetActiveScene().name == name, 3000);
 
 	private static void Click(Component c)

@@ -27,7 +27,6 @@ using Xunit;
 
 public class MinigameTests : TestBase
 {
-	public MinigameTests() { ResetStatic(typeof(AchievementManager), "_instance"); }
 
 	#region Helpers
 	/// <summary>A UI object (with a RectTransform) carrying T, under the given parent.</summary>

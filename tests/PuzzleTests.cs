@@ -23,11 +23,6 @@ public class PuzzleTests : TestBase
 {
 	private Camera _cam;
 
-	public PuzzleTests()
-	{
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
-	}
-
 	#region Helpers
 	/// <summary>A puzzle scene's input: event system, the touch input manager and the level camera looking down z at the origin.</summary>
 	private void World()
