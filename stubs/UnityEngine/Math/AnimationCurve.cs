@@ -22,6 +22,7 @@ namespace UnityEngine
 	{
 		readonly List<Keyframe> _keys = new List<Keyframe>();
 		public WrapMode preWrapMode, postWrapMode;
+		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
 		public Keyframe[] keys
 		{
