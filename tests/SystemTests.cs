@@ -142,14 +142,8 @@ public class SystemTests : TestBase
 	[Fact]
 	public void B8_TheControllerFreeCursorPressesAndDragsATouchable()
 	{
-		CursorManager cursor = Make<CursorManager>(m =>
-		{
-			Canvas canvas = new GameObject("CursorCanvas").AddComponent<Canvas>();
-			Image image = Under<Image>(canvas.transform, "Cursor");
-			image.raycastTarget = false;
-			Set(m, "_cursor", image.gameObject.AddComponent<CursorSprite>());
-		});
 		Touchable touchable = TouchableScene(out GraphicRaycaster raycaster);
+		CursorManager cursor = CursorManager.Instance;
 		int taps = 0, clicks = 0, drags = 0, ends = 0;
 		touchable.OnTapEvent += t => taps++;
 		touchable.OnClickEvent += () => clicks++;
@@ -158,15 +152,12 @@ public class SystemTests : TestBase
 		Input.mousePosition = Centre;
 		StandInInput.SetButton("Confirm", true);
 		Frames(2);
-		StandInInput.SetButton("Confirm", false);
-		Frames(2);
 		Assert.True(GameCore.UsingController);
 
 		cursor.EnableControllerFreeCursor(default, raycaster);
 		touchable.RegisterControllerCursorEvents();
 		StandInInput.SetButton("Interact", true);
-		Frames(1);
-		Frames(1);
+		Frames(2);
 		StandInInput.SetAxis(ControllerUtils.ButtonStringHorizontal, 1);
 		Frames(10);
 		StandInInput.SetAxis(ControllerUtils.ButtonStringHorizontal, 0);

@@ -311,7 +311,8 @@ namespace UnityEngine
 		/// <summary>Destroys every object and clears the loop's state, for a fresh start.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject g in _objects.Where(g => g && g.transform.parent == null).ToList()) DestroyNow(g);
+			for (int i = 0; i < 10 && _objects.Any(g => g && !g._isAsset); i++) foreach (GameObject g in _objects.Where(g => g && g.transform.parent == null).ToList()) DestroyNow(g);
+			foreach (GameObject g in _objects) { g._destroyed = true; foreach (Component c in g._components) c._destroyed = true; }
 			_objects.Clear();
 			_behaviours.Clear();
 			_destroyQueue.Clear();
