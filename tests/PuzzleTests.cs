@@ -360,9 +360,9 @@ public class PuzzleTests : TestBase
 		puzzle.StartPuzzle();
 		Seconds(1.1f);
 		Func<int> completed = Completions(puzzle);
-		for (int i = 0; i < 9; i++) Tap(At(new Vector3(0, -2, 0)));
+		for (int i = 0; i < 10; i++) Tap(At(new Vector3(0, -2, 0)));
 		Assert.Equal(0, completed());
-		for (int i = 0; i < 4; i++) Tap(At(new Vector3(0, -2, 0)));
+		for (int i = 0; i < 3; i++) Tap(At(new Vector3(0, -2, 0)));
 		Assert.Equal(1, completed());
 	}
 
@@ -452,9 +452,10 @@ public class PuzzleTests : TestBase
 		Seconds(3);
 		Assert.True(puzzle.Started);
 		PointerDown(At(new Vector3(0, 1, 0)));
-		for (int i = 0; i < 2; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 1 : -1, 1, 0)));
-		Assert.Equal(0, completed());
 		for (int i = 0; i < 4; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 1 : -1, 1, 0)));
+		Frames(2);
+		Assert.Equal(0, completed());
+		for (int i = 0; i < 2; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 1 : -1, 1, 0)));
 		PointerUp();
 		Assert.Equal(1, completed());
 	}
@@ -476,9 +477,10 @@ public class PuzzleTests : TestBase
 		Tap(At(new Vector3(0, -3, 0)));
 		Seconds(1);
 		PointerDown(At(new Vector3(0, 1, 0)));
-		for (int i = 0; i < 10; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 1, 0)));
+		for (int i = 0; i < 18; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 1, 0)));
+		Frames(2);
 		Assert.Equal(0, completed());
-		for (int i = 0; i < 12; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 1, 0)));
+		for (int i = 0; i < 4; i++) PointerMove(At(new Vector3(i % 2 == 0 ? 0.5f : -0.5f, 1, 0)));
 		PointerUp();
 		Frames(1);
 		Assert.Equal(1, completed());
