@@ -21,30 +21,8 @@ using Xunit;
 
 public class PuzzleTests : TestBase
 {
-	private Camera _cam;
 
 	#region Helpers
-	/// <summary>A puzzle scene's input: event system, the touch input manager and the level camera looking down z at the origin.</summary>
-	private void World()
-	{
-		Engine.Build(() =>
-		{
-			new GameObject("EventSystem").AddComponent<EventSystem>();
-			new GameObject("TouchInputManager").AddComponent<TouchInputManager>();
-			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-			cam.transform.position = new Vector3(0, 0, -10);
-			_cam = cam.AddComponent<Camera>();
-			_cam.orthographic = true;
-			cam.AddComponent<LevelCameraCamera>();
-			cam.AddComponent<Physics2DRaycaster>();
-			cam.AddComponent<PhysicsRaycaster>();
-			LevelCamera level = new GameObject("LevelCamera").AddComponent<LevelCamera>();
-			Set(level, "_camera", cam.GetComponent<LevelCameraCamera>());
-		});
-		Frames(1);
-	}
-
-	private Vector2 At(Vector3 world) => _cam.WorldToScreenPoint(world);
 
 	private void DragWorld(Vector3 from, Vector3 to) => Drag(At(from), At(to));
 
@@ -85,7 +63,7 @@ public class PuzzleTests : TestBase
 	{
 		Canvas canvas = new GameObject("Canvas").AddComponent<Canvas>();
 		canvas.renderMode = RenderMode.WorldSpace;
-		canvas.worldCamera = _cam;
+		canvas.worldCamera = Cam;
 		canvas.gameObject.AddComponent<GraphicRaycaster>();
 		return canvas;
 	}

@@ -11,26 +11,6 @@ using Xunit;
 // as far as the code goes, then sets the position (as a mover would) to check the solve rule raises the complete event.
 public class PuzzleTests2 : TestBase
 {
-	private Camera _cam;
-
-	private void World()
-	{
-		Engine.Build(() =>
-		{
-			new GameObject("EventSystem").AddComponent<EventSystem>();
-			new GameObject("TouchInputManager").AddComponent<TouchInputManager>();
-			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-			cam.transform.position = new Vector3(0, 0, -10);
-			_cam = cam.AddComponent<Camera>();
-			_cam.orthographic = true;
-			cam.AddComponent<LevelCameraCamera>();
-			cam.AddComponent<Physics2DRaycaster>();
-			Set(new GameObject("LevelCamera").AddComponent<LevelCamera>(), "_camera", cam.GetComponent<LevelCameraCamera>());
-		});
-		Frames(1);
-	}
-
-	private Vector2 At(Vector3 world) => _cam.WorldToScreenPoint(world);
 
 	private static Func<int> Completions(AbstractPuzzle puzzle)
 	{
@@ -59,7 +39,7 @@ public class PuzzleTests2 : TestBase
 			}
 			Set(puzzle, "_points", points);
 			Set(puzzle, "_touchable", go.AddComponent<Touchable>());
-			Set(puzzle, "_camera", _cam);
+			Set(puzzle, "_camera", Cam);
 			Set(puzzle, "_solutionPosition", 2f);
 		});
 		Frames(1);

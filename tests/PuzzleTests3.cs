@@ -14,7 +14,6 @@ using BF = System.Reflection.BindingFlags;
 
 public class PuzzleTests3 : TestBase
 {
-	private Camera _cam;
 
 	public PuzzleTests3()
 	{
@@ -25,25 +24,6 @@ public class PuzzleTests3 : TestBase
 	}
 
 	#region Helpers
-	/// <summary>A puzzle scene's input: event system, the touch input manager and the level camera looking down z at the origin.</summary>
-	private void World()
-	{
-		Engine.Build(() =>
-		{
-			new GameObject("EventSystem").AddComponent<EventSystem>();
-			new GameObject("TouchInputManager").AddComponent<TouchInputManager>();
-			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-			cam.transform.position = new Vector3(0, 0, -10);
-			_cam = cam.AddComponent<Camera>();
-			_cam.orthographic = true;
-			cam.AddComponent<PhysicsRaycaster>();
-			LevelCamera level = new GameObject("LevelCamera").AddComponent<LevelCamera>();
-			Set(level, "_camera", cam.AddComponent<LevelCameraCamera>());
-		});
-		Frames(1);
-	}
-
-	private Vector2 At(Vector3 world) => _cam.WorldToScreenPoint(world);
 
 	private static Func<int> Completions(AbstractPuzzle puzzle)
 	{
@@ -166,7 +146,7 @@ public class PuzzleTests3 : TestBase
 			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
 			cam.transform.SetParent(rig.transform, false);
 			cam.transform.localPosition = new Vector3(0, 0, -10);
-			(_cam = cam.AddComponent<Camera>()).orthographic = true;
+			(Cam = cam.AddComponent<Camera>()).orthographic = true;
 			cam.AddComponent<Physics2DRaycaster>();
 			Set(rig, "_camera", cam.AddComponent<LevelCameraCamera>());
 			Discovery2Level l = new GameObject("Level").AddComponent<Discovery2Level>();
