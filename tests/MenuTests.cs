@@ -22,17 +22,6 @@ public class MenuTests : TestBase
 	}
 
 	#region Helpers
-	private static bool RunUntilScene(string name) => Engine.RunUntil(() => SceneManager.GetActiveScene().name == name, 3000);
-
-	private static void Click(Component c)
-	{
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerClickHandler);
-		Frames(1);
-	}
-
 	private static T Under<T>(Component parent, string name = null) where T : Component
 	{
 		GameObject go = new GameObject(name ?? typeof(T).Name);

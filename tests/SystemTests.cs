@@ -16,8 +16,6 @@ public class SystemTests : TestBase
 	private string SteamDir => Path.Combine(DataPath, "steam");
 	private static Vector2 Centre => new Vector2(Screen.width / 2f, Screen.height / 2f);
 
-	public SystemTests() { NewRun(); }
-
 	public override void Dispose()
 	{
 		Environment.SetEnvironmentVariable(SteamManager.DirectoryVariable, null);
@@ -26,28 +24,6 @@ public class SystemTests : TestBase
 	}
 
 	#region Helpers
-	/// <summary>Forgets the loaded save and the game's cached data, as a new run of the program would.</summary>
-	private static void NewRun()
-	{
-		typeof(PunkPlayerPrefs).GetField("_hasLoaded", BF.Static | BF.NonPublic).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BF.Static | BF.NonPublic).GetValue(null)).Clear();
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", BF.Static | BF.NonPublic).SetValue(null, false);
-		ResetStatic(typeof(PlayerData), "_data");
-		ResetStatic(typeof(SceneSessionData), "_data");
-		ResetStatic(typeof(AchievementManager), "_instance");
-	}
-
-	private static bool RunUntilScene(string name, int frames = 3000) => Engine.RunUntil(() => SceneManager.GetActiveScene().name == name, frames);
-
-	/// <summary>A press and release on the object, as the UI input module sends them.</summary>
-	private static void Click(Component c)
-	{
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(c.gameObject, e, ExecuteEvents.pointerClickHandler);
-		Frames(1);
-	}
 
 	private static T Under<T>(Transform parent, string name) where T : Component
 	{
