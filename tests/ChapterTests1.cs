@@ -415,7 +415,7 @@ public class ChapterTests1 : TestBase
 		{
 			Puzzles.TapToContinuePuzzle.TapToContinuePuzzle intro = Node<Puzzles.TapToContinuePuzzle.TapToContinuePuzzle>(l, "Intro");
 			var puzzle = Region(l, 0, "Jigsaw").gameObject.AddComponent<Puzzles.Jigsaw.JigsawPuzzle>();
-			puzzle.gameObject.AddComponent<ContentNode>();
+			Set(puzzle, "<ContentNode>k__BackingField", puzzle.gameObject.AddComponent<ContentNode>()); // the jigsaw has woken before the level in the scene
 			Set(puzzle, "_pieces", new[] { Vector3.zero, new Vector3(0.3f, 0.3f, 0) }.Select(p =>
 			{
 				BoxCollider2D piece = Child<BoxCollider2D>(puzzle, "Piece");
@@ -439,5 +439,6 @@ public class ChapterTests1 : TestBase
 		Press(Get<NavButton>(level, "_endButton"));
 
 		AssertCompleted("drifting");
+		Assert.True(!Debug.Messages.Any(m => m.type == LogType.Exception), Errors());
 	}
 }
