@@ -1,9 +1,8 @@
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
-// Layered game time: each layer has its own time scale on top of the global Time.timeScale, so the
-// game can slow or stop one layer, or all time but the clocks that ignore global time.
+// Game time by layer: a layer's clock runs on the global Time.timeScale, or on unscaled time for the
+// clocks that ignore global time.
 public static class TimeManager
 {
 	public enum Layer
@@ -12,20 +11,11 @@ public static class TimeManager
 		UI
 	}
 
-	private static readonly Dictionary<Layer, float> _timeScales = new Dictionary<Layer, float>();
-
-	public static float GetTimeScale(Layer layer) => _timeScales.TryGetValue(layer, out float scale) ? scale : 1f;
-
-	public static void SetTimeScale(Layer layer, float scale)
-	{
-		_timeScales[layer] = scale;
-	}
-
 	public static class Delta
 	{
 		public static float GetDelta(Layer layer, bool ignoreGlobalTime)
 		{
-			return (ignoreGlobalTime ? Time.unscaledDeltaTime : Time.deltaTime) * GetTimeScale(layer);
+			return ignoreGlobalTime ? Time.unscaledDeltaTime : Time.deltaTime;
 		}
 	}
 
