@@ -8,11 +8,6 @@ using BF = System.Reflection.BindingFlags;
 
 public class ChapterTests1 : TestBase
 {
-	public ChapterTests1()
-	{
-		MenuScene.StartOnChapters = false;
-	}
-
 	#region Helpers
 	/// <summary>Loads the chapter's scene holding the level camera rig, the input objects and the level, set up as its scene data would.</summary>
 	private static T Chapter<T>(string scene, Action<T> setup = null) where T : AbstractLevel
@@ -119,16 +114,6 @@ public class ChapterTests1 : TestBase
 	}
 
 	/// <summary>A player's press and release on a button once it shows.</summary>
-	private static void Press(Component button)
-	{
-		AbstractNavButton nav = button as AbstractNavButton;
-		if (nav != null) Assert.True(Engine.RunUntil(() => nav.CanBePressed, 3600), button.name + " never showed; errors: " + Errors());
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerClickHandler);
-		Frames(1);
-	}
 
 	/// <summary>Runs a private handler that the player's action raises (a tap, a shake), as the input code would call it.</summary>
 	private static void Raise(object target, string handler, params object[] args)
@@ -158,15 +143,7 @@ public class ChapterTests1 : TestBase
 	}
 
 	/// <summary>The level is recorded complete and the chapter list is requested.</summary>
-	private static void AssertCompleted(string id)
-	{
-		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "scene_menu", 3000), "menu not loaded; errors: " + Errors());
-		Assert.Equal(id, LevelManager.CompletedLevel?.id);
-		Assert.True(PlayerData.Data.IsLevelComplete(id));
-		Assert.True(MenuScene.StartOnChapters);
-	}
 
-	private static string Errors() => string.Join(" || ", Debug.Messages.Where(m => m.type != LogType.Log && m.type != LogType.Warning).Select(m => string.Join(" ", m.message.Split('\n').Take(2))).Distinct().Take(10));
 	#endregion
 
 	[Fact]

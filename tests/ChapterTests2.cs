@@ -79,7 +79,7 @@ public class ChapterTests2 : TestBase
 
 	private static ContentNode Node(Component panel) => panel.GetComponent<ContentNode>();
 
-	private static void Reach(ContentNode node) => Assert.True(Engine.RunUntil(() => node.CurrentState != ContentNode.State.Waiting, 1200), node.name + " never started\n" + Log());
+	private static void Reach(ContentNode node) => Assert.True(Engine.RunUntil(() => node.CurrentState != ContentNode.State.Waiting, 1200), node.name + " never started\n" + Errors());
 
 	private static T Child<T>(Component parent, string name) where T : Component
 	{
@@ -121,16 +121,7 @@ public class ChapterTests2 : TestBase
 	}
 
 	/// <summary>Waits until the button can be pressed, then presses and releases it as the pointer would.</summary>
-	private static void Press(NavButton button)
-	{
-		Assert.True(Engine.RunUntil(() => button.CanBePressed, 3600), button.name + " never became pressable\n" + Log());
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerUpHandler);
-		Frames(1);
-	}
 
-	private static string Log() => string.Join("\n", Debug.Messages.FindAll(m => m.type == LogType.Exception || m.type == LogType.Error).ConvertAll(m => m.message));
 
 	/// <summary>Fills the owner's serialized reference with a child object carrying T, set up as the scene holds it.</summary>
 	private static T Own<T>(Component owner, string field, Action<T> setup = null) where T : Component
@@ -156,10 +147,10 @@ public class ChapterTests2 : TestBase
 	/// <summary>The player drags the view across the screen to the scroller's end and lets it rest.</summary>
 	private static void ScrollToEnd(ContentScroller scroller)
 	{
-		Assert.True(Engine.RunUntil(() => scroller.IsInputEnabled, 1200), "scroller never enabled\n" + Log());
+		Assert.True(Engine.RunUntil(() => scroller.IsInputEnabled, 1200), "scroller never enabled\n" + Errors());
 		Drag(new Vector2(Screen.width - 10, Screen.height / 2f), new Vector2(10, Screen.height / 2f));
 		Frames(120);
-		Assert.True(scroller.ScrollValue >= 0.999f, "scrolled to " + scroller.ScrollValue + "\n" + Log());
+		Assert.True(scroller.ScrollValue >= 0.999f, "scrolled to " + scroller.ScrollValue + "\n" + Errors());
 	}
 
 	private static NavButton Button(Component owner, string field) => Get<NavButton>(owner, field);
@@ -172,11 +163,6 @@ public class ChapterTests2 : TestBase
 		Frames(1);
 	}
 
-	private static void AssertCompleted(string id, string next = "scene_menu")
-	{
-		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == next, 3000), "next scene not loaded: " + SceneManager.GetActiveScene().name + "\n" + Log());
-		Assert.True(PlayerData.Data.IsLevelComplete(id));
-	}
 	#endregion
 
 	[Fact]

@@ -14,15 +14,6 @@ using BF = System.Reflection.BindingFlags;
 
 public class ChapterTests3 : TestBase
 {
-	public ChapterTests3()
-	{
-		typeof(PunkPlayerPrefs).GetField("_hasLoaded", BF.Static | BF.NonPublic).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BF.Static | BF.NonPublic).GetValue(null)).Clear();
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", BF.Static | BF.NonPublic).SetValue(null, false);
-		ResetStatic(typeof(PlayerData), "_data");
-		MenuScene.StartOnChapters = false;
-	}
-
 	#region Helpers
 	/// <summary>Loads the chapter's scene: input, level camera rig with its raycaster, the level UI and the level, set up as its scene data would.</summary>
 	private static T Chapter<T>(string id, Action<T> setup) where T : AbstractLevel
@@ -120,24 +111,8 @@ public class ChapterTests3 : TestBase
 
 	private static void Started(ContentNode node) => Assert.True(Engine.RunUntil(() => node.CurrentState != ContentNode.State.Waiting, 3600), node.name + " never started; errors: " + Errors());
 
-	private static void Press(NavButton button)
-	{
-		Assert.True(Engine.RunUntil(() => button.CanBePressed, 3600), button.name + " never showed; errors: " + Errors());
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerClickHandler);
-		Frames(1);
-	}
 
-	private static void AssertCompleted(string id)
-	{
-		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "scene_menu", 3000), "menu not loaded; errors: " + Errors());
-		Assert.True(PlayerData.Data.IsLevelComplete(id));
-		Assert.True(MenuScene.StartOnChapters);
-	}
 
-	private static string Errors() => string.Join(" || ", Debug.Messages.Where(m => m.type != LogType.Log && m.type != LogType.Warning).Select(m => string.Join(" ", m.message.Split('\n').Take(2))).Distinct().Take(10));
 	#endregion
 
 	[Fact]

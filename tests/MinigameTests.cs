@@ -43,16 +43,6 @@ public class MinigameTests : TestBase
 		ExecuteEvents.Execute(c.gameObject, e ?? new PointerEventData(EventSystem.current), f);
 	}
 
-	/// <summary>A press and release on the object, as the UI input module sends them.</summary>
-	private static void Click(Component c)
-	{
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		Send(c, ExecuteEvents.pointerDownHandler, e);
-		Send(c, ExecuteEvents.pointerUpHandler, e);
-		Send(c, ExecuteEvents.pointerClickHandler, e);
-		Frames(1);
-	}
-
 	private static Vector2 Centre => new Vector2(Screen.width / 2f, Screen.height / 2f);
 
 	/// <summary>A 400 px touch pad in the screen's centre of an overlay canvas, with the event system.</summary>

@@ -15,14 +15,6 @@ using BF = System.Reflection.BindingFlags;
 public class PuzzleTests3 : TestBase
 {
 
-	public PuzzleTests3()
-	{
-		typeof(PunkPlayerPrefs).GetField("_hasLoaded", BF.Static | BF.NonPublic).SetValue(null, false);
-		((System.Collections.IDictionary)typeof(PunkPlayerPrefs).GetField("Loaded", BF.Static | BF.NonPublic).GetValue(null)).Clear();
-		typeof(SceneLoader).GetField("<LoadingInProgress>k__BackingField", BF.Static | BF.NonPublic).SetValue(null, false);
-		ResetStatic(typeof(PlayerData), "_data");
-	}
-
 	#region Helpers
 
 	private static Func<int> Completions(AbstractPuzzle puzzle)
@@ -40,17 +32,7 @@ public class PuzzleTests3 : TestBase
 	}
 
 	/// <summary>A player's press and release on a button once it shows.</summary>
-	private static void Press(Component button)
-	{
-		if (button is AbstractNavButton nav) Assert.True(Engine.RunUntil(() => nav.CanBePressed, 3600), button.name + " never showed; errors: " + Errors());
-		PointerEventData e = new PointerEventData(EventSystem.current);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(button.gameObject, e, ExecuteEvents.pointerClickHandler);
-		Frames(1);
-	}
 
-	private static string Errors() => string.Join(" || ", Debug.Messages.Where(m => m.type != LogType.Log && m.type != LogType.Warning).Select(m => string.Join(" ", m.message.Split('\n').Take(2))).Distinct().Take(10));
 
 	/// <summary>The social minigame as its prefab holds it: a card template with its two buttons, and the card pictures.</summary>
 	private static Levels.Minigames.Social.SocialMinigame Social(Component parent)
