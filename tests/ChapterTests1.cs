@@ -17,13 +17,7 @@ public class ChapterTests1 : TestBase
 		{
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 			new GameObject("TouchInputManager").AddComponent<TouchInputManager>();
-			LevelCamera rig = new GameObject("LevelCamera").AddComponent<LevelCamera>();
-			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-			cam.transform.SetParent(rig.transform, false);
-			cam.transform.localPosition = new Vector3(0, 0, -10);
-			cam.AddComponent<Camera>().orthographic = true;
-			cam.AddComponent<Physics2DRaycaster>();
-			Set(rig, "_camera", cam.AddComponent<LevelCameraCamera>());
+			CameraRig();
 			level = new GameObject("Level").AddComponent<T>();
 			setup?.Invoke(level);
 		};

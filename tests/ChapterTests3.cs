@@ -23,13 +23,7 @@ public class ChapterTests3 : TestBase
 		Engine.SceneBuilders["scene_level_" + id] = () =>
 		{
 			new GameObject("EventSystem").AddComponent<EventSystem>();
-			LevelCamera rig = new GameObject("LevelCamera").AddComponent<LevelCamera>();
-			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-			cam.transform.SetParent(rig.transform, false);
-			cam.transform.localPosition = new Vector3(0, 0, -10);
-			cam.AddComponent<Camera>().orthographic = true;
-			cam.AddComponent<Physics2DRaycaster>();
-			Set(rig, "_camera", cam.AddComponent<LevelCameraCamera>());
+			CameraRig();
 			GameObject ui = new GameObject("LevelUI");
 			ui.AddComponent<RectTransform>();
 			LevelUI levelUI = ui.AddComponent<LevelUI>();

@@ -124,13 +124,7 @@ public class PuzzleTests3 : TestBase
 		{
 			new GameObject("EventSystem").AddComponent<EventSystem>();
 			new GameObject("TouchInputManager").AddComponent<TouchInputManager>();
-			LevelCamera rig = new GameObject("LevelCamera").AddComponent<LevelCamera>();
-			GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-			cam.transform.SetParent(rig.transform, false);
-			cam.transform.localPosition = new Vector3(0, 0, -10);
-			(Cam = cam.AddComponent<Camera>()).orthographic = true;
-			cam.AddComponent<Physics2DRaycaster>();
-			Set(rig, "_camera", cam.AddComponent<LevelCameraCamera>());
+			Cam = CameraRig();
 			Discovery2Level l = new GameObject("Level").AddComponent<Discovery2Level>();
 			nodes = new[] { Child<ContentNode>(l, "Intro"), Child<TimelinePuzzle>(l, "Timeline").gameObject.AddComponent<ContentNode>(), Child<Puzzles.TapToContinuePuzzle.TapToContinuePuzzle>(l, "Outro").gameObject.AddComponent<ContentNode>() };
 			BoxCollider2D accept = Child<BoxCollider2D>(nodes[2], "Accept");
