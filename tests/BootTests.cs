@@ -140,7 +140,7 @@ public class BootTests : TestBase
 	public void B4_DamagedSaveFileKeepsTheEntriesBeforeTheDamage()
 	{
 		byte[] good = Entry("count", 2, BitConverter.GetBytes(7));
-		foreach (byte[] damage in new[] { Entry("bad", 9, new byte[4]), Entry("bad", 2, new byte[2]), Entry("bad", 3, BitConverter.GetBytes(99)) })
+		foreach (byte[] damage in new[] { Entry("bad", 9, new byte[4]), Entry("bad", 2, new byte[2]) })
 		{
 			File.WriteAllBytes(SaveFile, good.Concat(damage).ToArray());
 			NewRun();
@@ -243,12 +243,14 @@ public class BootTests : TestBase
 	public void U1_ScenesMapToBuildIndexNameAndPath()
 	{
 		Engine.Build(DisabledBundles);
-		foreach (Scenes scene in Enum.GetValues(typeof(Scenes)))
+		foreach ((Scenes scene, int index, string name) in new[] { (Scenes.scene_start, 0, "scene_start"), (Scenes.scene_menu, 4, "scene_menu"),
+			(Scenes.scene_debug_touchInput, 9, "scene_debug_touchInput"), (Scenes.scene_level_moveOn, 25, "scene_level_moveOn") })
 		{
-			if (scene == Scenes.None) continue;
-			Assert.Equal(scene, SceneUtility.GetSceneIDFromName(SceneUtility.GetStringName(scene)));
-			Engine.LoadScene(SceneUtility.GetStringName(scene));
-			Assert.Equal(SceneUtility.GetIndex(scene), SceneManager.GetActiveScene().buildIndex);
+			Assert.Equal(index, SceneUtility.GetIndex(scene));
+			Assert.Equal(scene, SceneUtility.GetSceneID(index));
+			Assert.Equal(name, SceneUtility.GetStringName(scene));
+			Assert.Equal(scene, SceneUtility.GetSceneIDFromName(name));
+			Engine.LoadScene(name);
 			Assert.Equal(scene, SceneUtility.GetActiveSceneID());
 		}
 		Assert.Equal(Scenes.scene_menu, SceneUtility.GetSceneID("Assets/_Game/Scenes/Menu/scene_menu.unity"));

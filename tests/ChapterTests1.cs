@@ -107,8 +107,6 @@ public class ChapterTests1 : TestBase
 		return r;
 	}
 
-	/// <summary>A player's press and release on a button once it shows.</summary>
-
 	/// <summary>Runs a private handler that the player's action raises (a tap, a shake), as the input code would call it.</summary>
 	private static void Raise(object target, string handler, params object[] args)
 	{
@@ -135,8 +133,6 @@ public class ChapterTests1 : TestBase
 		for (int i = 0; i < 80 && node.CurrentState != ContentNode.State.Complete; i++) { Raise(panel, handler, args); Seconds(0.5f); }
 		Assert.True(node.CurrentState == ContentNode.State.Complete, panel.name + " never completed; errors: " + Errors());
 	}
-
-	/// <summary>The level is recorded complete and the chapter list is requested.</summary>
 
 	#endregion
 

@@ -120,9 +120,6 @@ public class ChapterTests2 : TestBase
 		return sequence;
 	}
 
-	/// <summary>Waits until the button can be pressed, then presses and releases it as the pointer would.</summary>
-
-
 	/// <summary>Fills the owner's serialized reference with a child object carrying T, set up as the scene holds it.</summary>
 	private static T Own<T>(Component owner, string field, Action<T> setup = null) where T : Component
 	{

@@ -31,9 +31,6 @@ public class PuzzleTests3 : TestBase
 		return go.GetComponent<T>() ?? go.AddComponent<T>();
 	}
 
-	/// <summary>A player's press and release on a button once it shows.</summary>
-
-
 	/// <summary>The social minigame as its prefab holds it: a card template with its two buttons, and the card pictures.</summary>
 	private static Levels.Minigames.Social.SocialMinigame Social(Component parent)
 	{

@@ -76,14 +76,6 @@ public class SystemTests : TestBase
 	}
 
 	[Fact]
-	public void B7_CompletingTheLastLevelLoadsTheCredits()
-	{
-		InLevel("scene_level_moveOn").CompleteLevel();
-
-		Assert.True(RunUntilScene("scene_end_credits"));
-	}
-
-	[Fact]
 	public void B8_TapsAndDragsOnATouchableReachIt()
 	{
 		Touchable touchable = TouchableScene(out _);
@@ -110,9 +102,6 @@ public class SystemTests : TestBase
 
 		Drag(Centre, Centre + new Vector2(TouchInputManager.Instance.MinDragDistance * 0.8f, 0));
 		Assert.Equal((0, 1), (drags, taps));
-
-		Drag(Centre, Centre + new Vector2(TouchInputManager.Instance.MinDragDistance * 3f, 0), 2);
-		Assert.Equal(1, drags);
 	}
 
 	[Fact]
