@@ -4,20 +4,20 @@ using UnityEngine;
 // hidden object that outlives scene loads.
 public class CoroutineRunner : MonoBehaviour
 {
-	private static CoroutineRunner _instance;
+    private static CoroutineRunner _instance;
 
-	public static CoroutineRunner Instance
-	{
-		get
-		{
-			if (_instance == null)
-			{
-				GameObject runner = new GameObject("[CoroutineRunner]");
-				runner.hideFlags = HideFlags.HideInHierarchy;
-				DontDestroyOnLoad(runner);
-				_instance = runner.AddComponent<CoroutineRunner>();
-			}
-			return _instance;
-		}
-	}
+    public static CoroutineRunner Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                GameObject runner = new GameObject("[CoroutineRunner]");
+                runner.hideFlags = HideFlags.HideInHierarchy;
+                DontDestroyOnLoad(runner);
+                _instance = runner.AddComponent<CoroutineRunner>();
+            }
+            return _instance;
+        }
+    }
 }

@@ -1,5 +1,5 @@
 // Mouse buttons by their Input.GetMouseButton index.
 public enum Mouse
 {
-	LEFT = 0
+    LEFT = 0
 }

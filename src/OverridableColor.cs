@@ -5,11 +5,11 @@ using UnityEngine;
 [Serializable]
 public struct OverridableColor
 {
-	public Color defaultValue;
-	public bool overrideEnabled;
-	public Color overrideValue;
+    public Color defaultValue;
+    public bool overrideEnabled;
+    public Color overrideValue;
 
-	public Color Value => overrideEnabled ? overrideValue : defaultValue;
+    public Color Value => overrideEnabled ? overrideValue : defaultValue;
 
-	public static implicit operator OverridableColor(Color value) => new OverridableColor { defaultValue = value };
+    public static implicit operator OverridableColor(Color value) => new OverridableColor { defaultValue = value };
 }

@@ -4,11 +4,11 @@ using System;
 [Serializable]
 public struct OverridableEase
 {
-	public Easing.Type defaultValue;
-	public bool overrideEnabled;
-	public Easing.Type overrideValue;
+    public Easing.Type defaultValue;
+    public bool overrideEnabled;
+    public Easing.Type overrideValue;
 
-	public Easing.Type Value => overrideEnabled ? overrideValue : defaultValue;
+    public Easing.Type Value => overrideEnabled ? overrideValue : defaultValue;
 
-	public static implicit operator OverridableEase(Easing.Type value) => new OverridableEase { defaultValue = value };
+    public static implicit operator OverridableEase(Easing.Type value) => new OverridableEase { defaultValue = value };
 }

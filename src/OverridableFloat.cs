@@ -4,11 +4,11 @@ using System;
 [Serializable]
 public struct OverridableFloat
 {
-	public float defaultValue;
-	public bool overrideEnabled;
-	public float overrideValue;
+    public float defaultValue;
+    public bool overrideEnabled;
+    public float overrideValue;
 
-	public float Value => overrideEnabled ? overrideValue : defaultValue;
+    public float Value => overrideEnabled ? overrideValue : defaultValue;
 
-	public static implicit operator OverridableFloat(float value) => new OverridableFloat { defaultValue = value };
+    public static implicit operator OverridableFloat(float value) => new OverridableFloat { defaultValue = value };
 }

@@ -4,9 +4,9 @@ using System;
 [Serializable]
 public struct OverridableString
 {
-	public string defaultValue;
-	public bool overrideEnabled;
-	public string overrideValue;
+    public string defaultValue;
+    public bool overrideEnabled;
+    public string overrideValue;
 
-	public string Value => overrideEnabled ? overrideValue : defaultValue;
+    public string Value => overrideEnabled ? overrideValue : defaultValue;
 }

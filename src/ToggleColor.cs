@@ -5,12 +5,12 @@ using UnityEngine;
 [Serializable]
 public struct ToggleColor
 {
-	public bool enabled;
-	public Color value;
+    public bool enabled;
+    public Color value;
 
-	public ToggleColor(bool enabled, Color value)
-	{
-		this.enabled = enabled;
-		this.value = value;
-	}
+    public ToggleColor(bool enabled, Color value)
+    {
+        this.enabled = enabled;
+        this.value = value;
+    }
 }

@@ -5,6 +5,6 @@ using UnityEngine;
 [Serializable]
 public struct ToggleVector2
 {
-	public bool enabled;
-	public Vector2 value;
+    public bool enabled;
+    public Vector2 value;
 }
