@@ -499,6 +499,10 @@ public class PuzzleTests : TestBase
 		string missing = (int.Parse(Get<Text>(puzzle, "_solutionLabel").text.TrimStart('=', ' ')) - first).ToString();
 		MathPuzzlePiece[] pieces = puzzle.GetComponentInParent<Canvas>().GetComponentsInChildren<MathPuzzlePiece>();
 		MathPuzzlePiece wrong = Array.Find(pieces, p => Get<Text>(p, "_text").text != missing);
+		Vector3 home = wrong.transform.position;
+		DragWorld(home, new Vector3(1.5f, 2, 0));
+		Seconds(1);
+		Assert.True(Vector3.Distance(home, wrong.transform.position) < 0.01f, "dropped beside the answer, the piece went to " + wrong.transform.position);
 		DragWorld(wrong.transform.position, new Vector3(0, 2, 0));
 		Seconds(1);
 		Assert.True(puzzle.GotWrong);

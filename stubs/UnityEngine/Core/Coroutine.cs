@@ -60,6 +60,8 @@ namespace UnityEngine
 		private object _wait;
 		private float _waitUntil;
 		private int _yieldFrame;
+		private static long _waits;
+		internal long WaitOrder { get; private set; }
 		internal IEnumerator Routine { get; }
 		internal string MethodName { get; set; }
 		internal bool Done { get; private set; }
@@ -116,6 +118,7 @@ namespace UnityEngine
 				if (current is IEnumerator nested) { _stack.Push(nested); continue; }
 				_wait = current;
 				_yieldFrame = Time.frameCount;
+				WaitOrder = ++_waits;
 				if (current is WaitForSeconds w) _waitUntil = Time.time + w._seconds;
 				return;
 			}

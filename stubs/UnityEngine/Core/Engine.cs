@@ -302,10 +302,10 @@ namespace UnityEngine
 				if (b && b._awoken && b.isActiveAndEnabled && (startPhase || b._started)) action(b);
 		}
 
+		/// <summary>Resumes the coroutines that are ready in this phase, in the order they began waiting, as the engine does.</summary>
 		private static void StepCoroutines(Coroutine.Phase phase)
 		{
-			foreach (MonoBehaviour b in _behaviours.ToArray())
-				if (b && b._coroutines.Count > 0) foreach (Coroutine c in b._coroutines.ToArray()) c.Step(phase);
+			foreach (Coroutine c in _behaviours.Where(b => b).SelectMany(b => b._coroutines).OrderBy(c => c.WaitOrder).ToArray()) c.Step(phase);
 		}
 
 		/// <summary>Destroys every object and clears the loop's state, for a fresh start.</summary>
