@@ -7,8 +7,6 @@ using UnityEngine.EventSystems;
 using Xunit;
 
 // P12 (photo app) and P15 (roller) have no completion rule in the first commit, so no test can reach their complete event.
-// P9 and P10 set a target from the player's taps, but nothing moves the current position to it: each test drives the tap
-// as far as the code goes, then sets the position (as a mover would) to check the solve rule raises the complete event.
 public class PuzzleTests2 : TestBase
 {
 
@@ -20,14 +18,14 @@ public class PuzzleTests2 : TestBase
 	}
 
 	[Fact]
-	public void P9_TappingAheadOnTheRouteSetsTheTargetAndReachingTheEndCompletes()
+	public void P9_TappingTheEndOfTheRouteCompletesAndTappingShortOfItDoesNot()
 	{
 		World();
 		NavigationPuzzle puzzle = null;
 		Engine.Build(() =>
 		{
 			GameObject go = new GameObject("Navigation");
-			go.AddComponent<BoxCollider2D>().size = new Vector2(4, 2);
+			go.AddComponent<BoxCollider2D>().size = new Vector2(6, 2);
 			puzzle = go.AddComponent<NavigationPuzzle>();
 			List<NavigationPuzzlePoint> points = new List<NavigationPuzzlePoint>();
 			for (int i = 0; i < 3; i++)
@@ -45,34 +43,40 @@ public class PuzzleTests2 : TestBase
 		Frames(1);
 		Func<int> completed = Completions(puzzle);
 		Tap(At(new Vector3(1.5f, 0.5f, 0)));
-		Assert.Equal(1.5f, Get<float>(puzzle, "_targetPosition"), 3);
+		Seconds(3);
 		Assert.Equal(0, completed());
-		Set(puzzle, "_currentPosition", 2f);
-		Frames(2);
+		Tap(At(new Vector3(2.5f, 0.5f, 0)));
+		Seconds(3);
 		Assert.Equal(1, completed());
 	}
 
 	[Fact]
-	public void P10_TappingANoteDrawsTheStripOnAndReachingTheEndCompletes()
+	public void P10_TappingEnoughNotesCompletesAndFewerDoNot()
 	{
 		World();
 		NoteStreamPuzzle puzzle = null;
 		Engine.Build(() =>
 		{
 			puzzle = new GameObject("NoteStream").AddComponent<NoteStreamPuzzle>();
-			GameObject note = new GameObject("Note");
-			note.transform.SetParent(puzzle.transform, false);
-			note.AddComponent<BoxCollider2D>();
-			Set(note.AddComponent<NoteStreamPuzzleNote>(), "_note", note.transform);
+			Set(puzzle, "_endPuzzleThreshold", 3f);
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject note = new GameObject("Note");
+				note.transform.SetParent(puzzle.transform, false);
+				note.transform.localPosition = new Vector3(i * 1.5f - 1.5f, 0, 0);
+				note.AddComponent<BoxCollider2D>();
+				Set(note.AddComponent<NoteStreamPuzzleNote>(), "_note", note.transform);
+			}
 		});
 		Frames(1);
 		puzzle.StartPuzzle();
 		Func<int> completed = Completions(puzzle);
 		Tap(At(puzzle.transform.GetChild(0).position));
-		Assert.Equal(1f, Get<float>(puzzle, "_targetPosition"));
+		Tap(At(puzzle.transform.GetChild(1).position));
+		Seconds(3);
 		Assert.Equal(0, completed());
-		Set(puzzle, "_currentPosition", 25f);
-		Frames(2);
+		Tap(At(puzzle.transform.GetChild(2).position));
+		Seconds(3);
 		Assert.Equal(1, completed());
 	}
 }

@@ -42,6 +42,7 @@ namespace Puzzles.Navigation {
 
 		private float _totalDistance;
 
+		private const float MOVE_SPEED = 2f;
 
 
 		protected override void Awake() {
@@ -54,6 +55,7 @@ namespace Puzzles.Navigation {
 
 		protected override void Update() {
 			base.Update();
+			_currentPosition = Mathf.MoveTowards(_currentPosition, _targetPosition, Time.deltaTime * MOVE_SPEED);
 
 			if (_currentPosition >= _solutionPosition) {
 				_isSolved = true;

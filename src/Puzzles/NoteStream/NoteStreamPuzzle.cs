@@ -40,6 +40,7 @@ namespace Puzzles.NoteStream {
 		/// </summary>
 		internal bool _hasStarted = false;
 
+		private const float MOVE_SPEED = 2f;
 
 
 		internal void NoteTapped() {
@@ -48,6 +49,7 @@ namespace Puzzles.NoteStream {
 
 		protected override void Update() {
 			base.Update();
+			_currentPosition = Mathf.MoveTowards(_currentPosition, _targetPosition, Time.deltaTime * MOVE_SPEED);
 
 			if (!_isSolved && _currentPosition >= _endPuzzleThreshold) {
 				_isSolved = true;
