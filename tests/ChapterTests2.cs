@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Levels.Erosion;
 using Levels.Faded;
 using Levels.Fight;
@@ -9,6 +10,7 @@ using Levels.Inspiration;
 using Levels.Memories;
 using Levels.Minigames.AnalogClock;
 using Levels.Minigames.Grid;
+using Levels.Minigames.MomTalking;
 using Levels.MovingIn3;
 using Levels.MovingOut3;
 using Levels.MoveOn;
@@ -166,22 +168,42 @@ public class ChapterTests2 : TestBase
 	#endregion
 
 	[Fact]
-	public void L11_FadedTitleThenYearPanelTapRunToTheEndButtonWhichCompletesTheLevel()
+	public void L11_FadedTitleYearTapAndMomTalkRunToTheEndButtonWhichCompletesTheLevel()
 	{
 		FadedLevelTitlePanel title = null;
 		FadedLevelYearPanel year = null;
+		FadedLevelPanelMom mom = null;
+		MomTalkingMinigame game = null;
 		ContentNode end = null;
 		FadedLevel level = Chapter<FadedLevel>("faded", l =>
 		{
 			title = Panel<FadedLevelTitlePanel>(l, "Title");
 			year = Panel<FadedLevelYearPanel>(l, "Year");
-			Set(l, "_contentSequence", Sequence(l, title, year, end = Panel<ContentNode>(l, "End")));
+			mom = Panel<FadedLevelPanelMom>(l, "Mom");
+			game = Own<MomTalkingMinigame>(mom, "_game", g =>
+			{
+				g.gameObject.AddComponent<RectTransform>();
+				g.gameObject.AddComponent<CanvasGroup>();
+				Set(g, "_choiceTemplate", Child<Image>(g, "Choice").gameObject.AddComponent<MomTalkingMinigameChoice>());
+				Set(g, "_levelLocKey", "second");
+			});
+			Set(mom, "_importantKey", "yes");
+			Set(l, "_contentSequence", Sequence(l, title, year, mom, end = Panel<ContentNode>(l, "End")));
 			ShownButton(l, "_endButton");
 		});
+		Assert.True(Get<string[]>(game, "_keys").Length >= 2, "no two mom terms under " + FadedLevelPanelMom.KEY_FORMAT + ": her choices would be dealt for ever");
 
 		Press(Button(title, "_navButton"));
 		Reach(Node(year));
 		Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+		Reach(Node(mom));
+		MomTalkingMinigameChoice[] Choices() => UnityEngine.Object.FindObjectsOfType<MomTalkingMinigameChoice>();
+		for (int i = 0; i < Get<int>(mom, "_requiredInteractions"); i++)
+		{
+			Assert.True(Engine.RunUntil(() => Choices().Length == 2 && Choices()[0].IsInteractive, 600), "no choices dealt\n" + Errors());
+			Assert.Equal(new[] { "(No)", "(Yes)" }, Choices().Select(c => Get<Text>(c, "_bottom").text).OrderBy(t => t));
+			Click(Choices()[0]);
+		}
 		Reach(end);
 		Press(Button(level, "_endButton"));
 

@@ -147,6 +147,7 @@ public class MenuTests : TestBase
 		MenuPanelChaptersRow[] rows = chapters.GetComponentsInChildren<MenuPanelChaptersRow>();
 		Assert.Equal(new[] { "bubbles", "drifting", "lettingGo" }, rows.Select(r => r.Level.LevelID));
 		Assert.Single(chapters.GetComponentsInChildren<MenuPanelChaptersActRow>());
+		Assert.Equal("Letting Go", Get<Text>(rows[2], "_text").text);
 		Click(rows[2].Button);
 
 		Assert.True(RunUntilScene("scene_level_lettingGo"));
