@@ -262,10 +262,12 @@ public class ChapterTests2 : TestBase
 	[Fact]
 	public void L15_FightScrollPhasesMidtrosAndFinalPuzzleLeadToTheEndButtonWhichCompletesTheLevel()
 	{
-		JigsawPuzzlePiece piece = null;
+		JigsawPuzzlePiece[] halves = null;
 		FightLevelCompoundPuzzle final = null;
 		FightLevel level = Chapter<FightLevel>("fight", l =>
 		{
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			Camera.main.gameObject.AddComponent<Physics2DRaycaster>();
 			Set(Scroller(l, "_scroller", new Vector3(2, 0, 0)), "_enabledOnStart", true);
 			Own<FightLevelPanelPhaseOne>(l, "_phaseOne", p => Phase(p, "_puzzles", "_hisPuzzles"));
 			Own<FightLevelPanelPhaseTwo>(l, "_phaseTwo", p => Phase(p, "_herPuzzleTemplates", "_hisPuzzleTemplates"));
@@ -275,13 +277,17 @@ public class ChapterTests2 : TestBase
 			{
 				p.gameObject.AddComponent<ContentNode>();
 				p.gameObject.AddComponent<CameraRegionComponent>();
-				JigsawPuzzle florence = Child<JigsawPuzzle>(p, "Florence");
-				piece = Child<JigsawPuzzlePiece>(florence, "Piece");
-				piece.gameObject.AddComponent<BoxCollider2D>();
-				piece.gameObject.AddComponent<Touchable>();
-				piece.transform.localPosition = new Vector3(3, 0, 0);
-				Set(florence, "_pieces", new[] { piece });
-				Set(p, "_puzzles", new AbstractPuzzle[] { florence });
+				JigsawPuzzle[] puzzles = { Child<JigsawPuzzle>(p, "Florence"), Child<JigsawPuzzle>(p, "Krish") };
+				halves = new JigsawPuzzlePiece[2];
+				for (int i = 0; i < 2; i++)
+				{
+					puzzles[i].transform.localPosition = new Vector3(i * 0.2f - 0.1f, 0, 0);
+					halves[i] = Child<JigsawPuzzlePiece>(puzzles[i], "Half");
+					halves[i].gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.05f, 0.05f);
+					halves[i].transform.localPosition = new Vector3(0, 0.3f, 0);
+					Set(puzzles[i], "_pieces", new[] { halves[i] });
+				}
+				Set(p, "_puzzles", new AbstractPuzzle[] { puzzles[0], puzzles[1] });
 			});
 		});
 
@@ -289,7 +295,15 @@ public class ChapterTests2 : TestBase
 		Press(Button(Get<ContentNode>(level, "_midtroFlorence").GetComponent<FightLevelPanelMidtro>(), "_nextButton"));
 		Press(Button(Get<ContentNode>(level, "_midtroKrish").GetComponent<FightLevelPanelMidtro>(), "_nextButton"));
 		Reach(Node(final));
-		Set(piece, "_localPosition", Vector2.zero);
+		foreach (JigsawPuzzlePiece half in halves) Set(half, "_localPosition", Vector2.zero);
+		Frames(30);
+		Camera cam = LevelCamera.Instance.Camera;
+		Vector3 apart = halves[0].transform.position + new Vector3(-0.2f, 0, 0);
+		Drag(cam.WorldToScreenPoint(halves[0].transform.position), cam.WorldToScreenPoint(apart));
+		Frames(10);
+		Assert.False(final.IsSolved, "pulling the halves apart merged them");
+		Drag(cam.WorldToScreenPoint(halves[0].transform.position), cam.WorldToScreenPoint(halves[1].transform.position));
+		Assert.True(Engine.RunUntil(() => final.IsSolved, 10), "pushing her half onto his did not merge them\n" + Errors());
 		Press(Button(level, "_endLevelButton"));
 
 		AssertCompleted("fight");

@@ -60,7 +60,7 @@ namespace Puzzles.Jigsaw
 			set { _rotation = value; }
 		}
 
-		public Vector3 LocalSolutionPosition => _puzzle.transform.localPosition + (Vector3)(PuzzlePosition - (Vector2)_solutionOffset);
+		public Vector3 LocalSolutionPosition => _puzzle.transform.localPosition + (Vector3)((Vector2)_solutionOffset - PuzzlePosition);
 
 		public bool IsSolved
 		{
