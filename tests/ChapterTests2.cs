@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Levels.Erosion;
 using Levels.Faded;
 using Levels.Fight;
@@ -307,6 +308,7 @@ public class ChapterTests2 : TestBase
 		Press(Button(level, "_endLevelButton"));
 
 		AssertCompleted("fight");
+		Assert.True(!Debug.Messages.Any(m => m.type == LogType.Exception), Errors());
 	}
 
 	[Fact]

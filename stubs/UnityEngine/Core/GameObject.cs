@@ -60,10 +60,10 @@ namespace UnityEngine
 
 		internal IEnumerable<GameObject> Descendants(bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy) yield break;
 			yield return this;
 			foreach (Transform c in _transform._children.ToArray())
-				foreach (GameObject g in c.gameObject.Descendants(includeInactive)) yield return g;
+				if (includeInactive || c.gameObject.activeInHierarchy)
+					foreach (GameObject g in c.gameObject.Descendants(includeInactive)) yield return g;
 		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
