@@ -236,14 +236,25 @@ public class MinigameTests : TestBase
 	[Fact]
 	public void G14_LikingACardDealsTheNextAndNeverRebloggingUnlocksInfluencer()
 	{
+		Canvas canvas = null;
+		Engine.Build(() =>
+		{
+			new GameObject("EventSystem").AddComponent<EventSystem>();
+			canvas = Ui<Canvas>(null, "Canvas");
+			canvas.gameObject.AddComponent<GraphicRaycaster>();
+		});
+		Image heart = null;
 		SocialMinigame game = Make<SocialMinigame>(g =>
 		{
-			CanvasGroup panel = Ui<CanvasGroup>(g);
+			CanvasGroup panel = Ui<CanvasGroup>(canvas);
 			Set(g, "_cardPanel", panel.GetComponent<RectTransform>());
 			SocialMinigameCard card = Ui<SocialMinigameCard>(panel);
 			card.gameObject.AddComponent<CanvasGroup>();
+			((RectTransform)card.transform).anchoredPosition = new Vector2(0, 300);
 			Set(card, "_buttonRetweet", Ui<Image>(card).gameObject.AddComponent<SocialMinigameCardButton>());
-			Set(card, "_buttonHeart", Ui<Image>(card).gameObject.AddComponent<SocialMinigameCardButton>());
+			heart = Ui<Image>(card);
+			heart.rectTransform.anchoredPosition = new Vector2(0, -200);
+			Set(card, "_buttonHeart", heart.gameObject.AddComponent<SocialMinigameCardButton>());
 			Set(g, "_template", card);
 			Set(g, "_cardSprites", new[] { new Sprite(), new Sprite() });
 		});
@@ -253,7 +264,7 @@ public class MinigameTests : TestBase
 		Seconds(1);
 		SocialMinigameCard first = Get<SocialMinigameCard>(game, "_currentCard");
 
-		Click(Get<SocialMinigameCardButton>(first, "_buttonHeart"));
+		Tap(heart.transform.position); // where the template shows its heart: on an overlay canvas world units are pixels
 		Seconds(1);
 		game.CompleteGame();
 		Assert.Equal(1, likes);

@@ -191,6 +191,7 @@ namespace UnityEngine
 				copy.name = src.name + "(Clone)";
 				copy._activeSelf = src._activeSelf;
 				foreach (var pair in map.ToList()) if (pair.Key is Component sc) SerializedFields.CopyFields(sc, (Component)pair.Value, map);
+				if (parent == null || worldStays) { copy.transform.position = src.transform.position; copy.transform.rotation = src.transform.rotation; copy.transform.localScale = src.transform.lossyScale; }
 				if (parent != null) copy.transform.SetParent(parent, worldStays);
 				Object result = original is GameObject ? copy : (Object)map[original];
 				if (!deferWake) FinishClone(result);
