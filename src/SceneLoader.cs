@@ -169,6 +169,16 @@ public class SceneLoader : AbstractMonoBehaviour
         // previous and next scene.
         LastScene = CurrentScene;
         CurrentScene = scene;
+        // The session viewer's stream: the scene left ends (a level completed or not, any other
+        // scene misc) and the new one starts.
+        if (!LevelManager.Instance.ContainsLevel(LastScene))
+            SceneSessionData.Data.SceneEnd(LastScene);
+        else if (LevelManager.CompletedLevel != null)
+            SceneSessionData.Data.LevelComplete(LastScene);
+        else
+            SceneSessionData.Data.LevelAbort(LastScene);
+        SceneSessionData.Data.SceneStart(scene);
+        SceneSessionData.Data.Save();
         instance.StartLoadingLoop(onComplete); // this is to get us into our loops for showing the progress.
     }
 

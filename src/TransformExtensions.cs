@@ -63,10 +63,12 @@ public static class TransformExtensions
 		return new Plane(normal, transform.position);
 	}
 
+	// Inactive children stay: callers hide the children they keep, such as templates and headers.
 	public static void DestroyChildren(this Transform transform)
 	{
 		foreach (Transform child in transform)
-			Object.Destroy(child.gameObject);
+			if (child.gameObject.activeSelf)
+				Object.Destroy(child.gameObject);
 	}
 
 	// Takes over the other rect transform's layout: anchors, pivot, size, position, rotation, scale.

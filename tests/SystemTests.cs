@@ -254,17 +254,32 @@ public class SystemTests : TestBase
 	}
 
 	[Fact]
-	public void S4_TheSessionViewerListsEachPlaythroughAndClearsThemAfterConfirming()
+	public void S4_TheTouchDebuggerShowsTouchesAndTheSessionViewerListsThePlayedChaptersUntilCleared()
 	{
-		SceneSessionData.Data.SceneStart(Scenes.scene_level_bubbles);
-		SceneSessionData.Data.LevelComplete(Scenes.scene_level_bubbles);
-		SceneSessionData.Data.SceneStart(Scenes.scene_level_drifting);
-		SceneSessionData.Data.LevelAbort(Scenes.scene_level_drifting);
-		SceneSessionUIScene viewer = Make<SceneSessionUIScene>();
+		Make<TouchInputDebugger>();
+		Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(120, 340), phase = TouchPhase.Began } };
 		Frames(1);
+		Assert.Contains("current:\r\n(120.00, 340.00)", GUILayout.Drawn);
+		Input.Clear();
+
+		foreach (string id in new[] { "bubbles", "drifting" })
+		{
+			Engine.SceneBuilders["scene_level_" + id] = () => new GameObject("Level").AddComponent<LevelTestInput>();
+			SceneLoader.LoadScene(LevelManager.Instance.GetLevelInfoByID(id).SceneID);
+			Assert.True(RunUntilScene("scene_level_" + id));
+			UnityEngine.Object.FindObjectOfType<LevelTestInput>().CompleteLevel();
+			Assert.True(RunUntilScene("scene_menu"));
+			Assert.True(Engine.RunUntil(() => !SceneLoader.LoadingInProgress));
+		}
+		NewRun();
+		PunkPlayerPrefs.Load();
+		SceneSessionUIScene viewer = Make<SceneSessionUIScene>();
+		Frames(2);
 		Transform content = Get<RectTransform>(viewer, "_contentParent");
-		SceneSessionUIGroup group = content.GetComponentInChildren<SceneSessionUIGroup>();
-		Assert.Equal(3, group.GetComponentsInChildren<SceneSessionUIRow>().Length);
+		Assert.Equal(new[] { "Complete", "", "Complete", "2/" + (LevelManager.Instance.Levels.Count - 1) },
+			content.GetComponentsInChildren<SceneSessionUIRow>().Select(r => Get<Text>(r, "_status").text));
+		Text header = Get<Text>(content.GetComponentInChildren<SceneSessionUIGroup>(), "_header");
+		Assert.True(header != null && header.text == "Playthrough 1");
 
 		viewer.Clear();
 		Assert.Equal(1, content.childCount);

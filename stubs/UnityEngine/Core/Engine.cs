@@ -270,7 +270,7 @@ namespace UnityEngine
 		#endregion
 
 		#region Player loop
-		/// <summary>Runs one frame: FixedUpdate, Start, Update, coroutines, scene loads, LateUpdate, OnPostRender of camera objects, end-of-frame coroutines, then destruction.</summary>
+		/// <summary>Runs one frame: FixedUpdate, Start, Update, coroutines, scene loads, LateUpdate, OnPostRender of camera objects, OnGUI, end-of-frame coroutines, then destruction.</summary>
 		public static void Frame()
 		{
 			Time.Advance(FrameStep);
@@ -283,6 +283,8 @@ namespace UnityEngine
 			ProgressLoads();
 			ForEach(b => Call(b, "LateUpdate"));
 			ForEach(b => { if (Method(b.GetType(), "OnPostRender") != null && b.GetComponent<Camera>() is Camera cam && cam.enabled) Call(b, "OnPostRender"); });
+			GUILayout.Drawn.Clear();
+			ForEach(b => Call(b, "OnGUI"));
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			foreach (var d in _destroyQueue.ToList()) if (d.time <= Time.time) { _destroyQueue.Remove(d); DestroyNow(d.obj); }
 		}

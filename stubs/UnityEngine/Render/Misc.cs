@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): audio, asset bundles (there are none: loads give an empty bundle), cursor, system info, immediate-mode GUI and namespaces the scripts import; nothing plays or draws.
+// Stand-in for the Unity engine (UnityEngine): audio, asset bundles (there are none: loads give an empty bundle), cursor, system info, immediate-mode GUI (keeping the text drawn in the last frame) and namespaces the scripts import; nothing plays or draws.
 using System;
 
 namespace UnityEngine
@@ -89,8 +89,11 @@ namespace UnityEngine
 
 	public static class GUILayout
 	{
-		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static void Box(string text, params GUILayoutOption[] options) { }
+		/// <summary>The text of the labels and boxes drawn in the last frame's OnGUI, in order, so that it can be read.</summary>
+		public static readonly System.Collections.Generic.List<string> Drawn = new System.Collections.Generic.List<string>();
+
+		public static void Label(string text, params GUILayoutOption[] options) { Drawn.Add(text); }
+		public static void Box(string text, params GUILayoutOption[] options) { Drawn.Add(text); }
 		public static void Space(float pixels) { }
 		public static void BeginArea(Rect screenRect) { }
 		public static void EndArea() { }
