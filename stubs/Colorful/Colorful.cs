@@ -41,7 +41,6 @@ namespace Colorful
 	public class GrainyBlur : BaseEffect
 	{
 		public float Radius = 32f;
-		public int Samples = 16;
 
 		protected override void OnRenderImage(RenderTexture source, RenderTexture destination) => Graphics.Blit(source, destination);
 

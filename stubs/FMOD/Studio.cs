@@ -1,4 +1,4 @@
-// Stand-in for the FMOD Studio API (namespace FMOD.Studio): buses keep volume and paused state per path, event instances keep parameters, playback state and timeline position; no sound.
+// Stand-in for the FMOD Studio API (namespace FMOD.Studio): buses keep volume per path, event instances keep parameters, playback state and timeline position; no sound.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,7 +28,6 @@ namespace FMOD.Studio
 		internal class State
 		{
 			public float Volume = 1f;
-			public bool Paused;
 		}
 
 		readonly State _state;
@@ -37,8 +36,6 @@ namespace FMOD.Studio
 		{
 			_state = state;
 		}
-
-		public bool isValid() => _state != null;
 
 		public RESULT setVolume(float volume)
 		{
@@ -50,19 +47,6 @@ namespace FMOD.Studio
 		public RESULT getVolume(out float volume, out float finalvolume)
 		{
 			volume = finalvolume = _state?.Volume ?? 0f;
-			return _state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
-		}
-
-		public RESULT setPaused(bool paused)
-		{
-			if (_state == null) return RESULT.ERR_INVALID_HANDLE;
-			_state.Paused = paused;
-			return RESULT.OK;
-		}
-
-		public RESULT getPaused(out bool paused)
-		{
-			paused = _state?.Paused ?? false;
 			return _state == null ? RESULT.ERR_INVALID_HANDLE : RESULT.OK;
 		}
 	}
@@ -146,14 +130,6 @@ namespace FMOD.Studio
 		{
 			position = isValid() ? _state.Milliseconds : 0;
 			return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
-		public RESULT setTimelinePosition(int position)
-		{
-			if (!isValid()) return RESULT.ERR_INVALID_HANDLE;
-			_state.Position = position;
-			_state.StartTime = Time.unscaledTime;
-			return RESULT.OK;
 		}
 	}
 }

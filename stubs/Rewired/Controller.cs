@@ -1,18 +1,10 @@
 // Stand-in for Rewired's controllers and templates (namespace Rewired): a joystick records the vibration it is given.
 namespace Rewired
 {
-	public enum ControllerType { Keyboard, Mouse, Joystick, Custom }
-
 	public abstract class Controller
 	{
 		public string name { get; }
 		public bool isConnected { get; } = true;
-		public abstract ControllerType type { get; }
-
-		protected Controller(string name)
-		{
-			this.name = name;
-		}
 	}
 
 	public class Joystick : Controller
@@ -22,12 +14,6 @@ namespace Rewired
 		public float rightMotorLevel { get; private set; }
 		public float leftMotorDuration { get; private set; }
 		public float rightMotorDuration { get; private set; }
-		public override ControllerType type => ControllerType.Joystick;
-
-		internal Joystick(string name, bool supportsVibration) : base(name)
-		{
-			this.supportsVibration = supportsVibration;
-		}
 
 		public void SetVibration(float leftMotorLevel, float rightMotorLevel, float leftMotorDuration, float rightMotorDuration)
 		{
@@ -44,7 +30,6 @@ namespace Rewired
 
 	public interface IControllerTemplateAxis
 	{
-		float value { get; }
 	}
 
 	public interface IGamepadTemplate : IControllerTemplate

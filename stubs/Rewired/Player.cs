@@ -23,7 +23,6 @@ namespace Rewired
 		public sealed class ControllerHelper
 		{
 			public IList<Joystick> Joysticks => StandInInput.Joysticks;
-			public int joystickCount => StandInInput.Joysticks.Count;
 
 			public Controller GetFirstControllerWithTemplate<TControllerTemplate>() where TControllerTemplate : IControllerTemplate
 			{

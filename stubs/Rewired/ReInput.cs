@@ -7,7 +7,6 @@ namespace Rewired
 	{
 		public static bool isReady => true;
 		public static PlayerHelper players { get; } = new PlayerHelper();
-		public static ControllerHelper controllers { get; } = new ControllerHelper();
 
 		public sealed class PlayerHelper
 		{
@@ -16,12 +15,6 @@ namespace Rewired
 			public int playerCount => _players.Count;
 
 			public Player GetPlayer(int playerId) => playerId >= 0 && playerId < _players.Count ? _players[playerId] : null;
-		}
-
-		public sealed class ControllerHelper
-		{
-			public int joystickCount => StandInInput.Joysticks.Count;
-			public IList<Joystick> Joysticks => StandInInput.Joysticks;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in input state for the Rewired stand-in: tests set action buttons and axes, and may attach joysticks.
+// Stand-in input state for the Rewired stand-in: tests set action buttons and axes.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,13 +25,6 @@ namespace Rewired
 		}
 
 		public static void SetAxis(string action, float value) => _axes[action] = value;
-
-		public static Joystick AttachJoystick(string name, bool supportsVibration = true)
-		{
-			Joystick joystick = new Joystick(name, supportsVibration);
-			Joysticks.Add(joystick);
-			return joystick;
-		}
 
 		public static void Reset()
 		{

@@ -43,8 +43,6 @@ namespace UnityEngine
 		public static Vector2 mouseScrollDelta { get; set; }
 		public static Vector3 acceleration { get; set; }
 		public static Gyroscope gyro { get; } = new Gyroscope();
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; }
 		/// <summary>The touches of this frame, as the device reports them.</summary>
 		public static Touch[] touches { get; set; } = new Touch[0];
 		public static int touchCount { get { return touches.Length; } }
@@ -69,8 +67,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return !_thisFrame.Contains(Mouse + button) && _lastFrame.Contains(Mouse + button); }
 		public static bool GetKey(KeyCode key) { return _thisFrame.Contains((int)key); }
 		public static bool GetKeyDown(KeyCode key) { return _thisFrame.Contains((int)key) && !_lastFrame.Contains((int)key); }
-		public static bool GetKeyUp(KeyCode key) { return !_thisFrame.Contains((int)key) && _lastFrame.Contains((int)key); }
-		public static bool anyKey { get { return _thisFrame.Count > 0; } }
 		public static bool anyKeyDown { get { return _thisFrame.Any(k => !_lastFrame.Contains(k)); } }
 	}
 }

@@ -29,12 +29,6 @@ namespace UnityEngine
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text; }
 		public string text { get; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		public Object asset { get; internal set; }
 	}
 
 	public static class Resources
@@ -52,14 +46,6 @@ namespace UnityEngine
 			if (_loaded.TryGetValue((path, type), out Object o) && o) return o;
 			return _loaded[(path, type)] = Make(path, type);
 		}
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object
-		{
-			ResourceRequest r = new ResourceRequest { asset = Load<T>(path) };
-			r.Complete();
-			return r;
-		}
-		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
-		public static void UnloadAsset(Object asset) { }
 
 		private static string DataFile(string path, params string[] extensions)
 		{

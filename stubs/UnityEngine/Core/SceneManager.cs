@@ -14,11 +14,8 @@ namespace UnityEngine.SceneManagement
 		public string name { get; }
 		public int buildIndex { get; }
 		public bool isLoaded { get; internal set; }
-		public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
 		public bool IsValid() { return handle != 0; }
 		public GameObject[] GetRootGameObjects() { int h = handle; return Engine.AllObjects(true).Where(g => g.transform.parent == null && g.scene.handle == h).ToArray(); }
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
 		public override bool Equals(object o) { return o is Scene s && s.handle == handle; }
 		public override int GetHashCode() { return handle; }
 	}
@@ -28,8 +25,6 @@ namespace UnityEngine.SceneManagement
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene> sceneUnloaded;
 		public static event UnityAction<Scene, Scene> activeSceneChanged;
-		public static int sceneCount { get { return 1; } }
-		public static int sceneCountInBuildSettings { get { return Engine.BuildScenes.Count; } }
 
 		internal static void RaiseLoaded(Scene old, Scene scene)
 		{
@@ -39,15 +34,9 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static Scene GetActiveScene() { return Engine.ActiveScene; }
-		public static Scene GetSceneAt(int index) { return Engine.ActiveScene; }
-		public static Scene GetSceneByName(string name) { return Engine.ActiveScene.name == name ? Engine.ActiveScene : default(Scene); }
-		public static bool SetActiveScene(Scene scene) { return scene == Engine.ActiveScene; }
 		private static string NameOf(int index) { return Engine.BuildScenes[index]; }
 
 		public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(NameOf(sceneBuildIndex)); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameOf(sceneBuildIndex)); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
@@ -56,8 +45,5 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameOf(sceneBuildIndex)); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameOf(sceneBuildIndex), mode); }
-		public static AsyncOperation UnloadSceneAsync(string sceneName) { AsyncOperation op = new AsyncOperation(); op.Complete(); return op; }
-		public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 	}
 }

@@ -17,16 +17,11 @@ namespace UnityEngine.EventSystems
 	{
 		protected readonly EventSystem m_EventSystem;
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-		public bool used { get; private set; }
-		public void Use() { used = true; }
-		public void Reset() { used = false; }
-		public GameObject selectedObject { get => m_EventSystem.currentSelectedGameObject; set => m_EventSystem.SetSelectedGameObject(value, this); }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
 		public enum InputButton { Left, Right, Middle }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 		private GameObject _pointerPress;
 		public List<GameObject> hovered = new List<GameObject>();
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -34,13 +29,9 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
-		public Vector2 scrollDelta { get; set; }
 		public InputButton button { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public bool dragging { get; set; }
 		public bool eligibleForClick { get; set; }
-		public bool useDragThreshold { get; set; } = true;
 		public GameObject pointerEnter { get; set; }
 		public GameObject lastPress { get; private set; }
 		public GameObject pointerPress { get => _pointerPress; set { if (_pointerPress == value) return; lastPress = _pointerPress; _pointerPress = value; } }
@@ -48,10 +39,7 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerDrag { get; set; }
 		public RaycastResult pointerCurrentRaycast { get; set; }
 		public RaycastResult pointerPressRaycast { get; set; }
-		public Camera enterEventCamera => pointerCurrentRaycast.module == null ? null : pointerCurrentRaycast.module.eventCamera;
 		public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
-		public bool IsPointerMoving() => delta.sqrMagnitude > 0;
-		public bool IsScrolling() => scrollDelta.sqrMagnitude > 0;
 	}
 
 	public struct RaycastResult
@@ -59,11 +47,10 @@ namespace UnityEngine.EventSystems
 		public GameObject gameObject { get; set; }
 		public BaseRaycaster module;
 		public float distance, index;
-		public int depth, sortingLayer, sortingOrder, displayIndex;
+		public int depth, sortingLayer, sortingOrder;
 		public Vector3 worldPosition, worldNormal;
 		public Vector2 screenPosition;
 		public bool isValid => module != null && gameObject != null;
-		public void Clear() { this = default; }
 		public override string ToString() => isValid ? "Name: " + gameObject + "\nmodule: " + module + "\ndistance: " + distance + "\ndepth: " + depth : "";
 	}
 
@@ -84,17 +71,12 @@ namespace UnityEngine.EventSystems
 				else if (i < 0) Debug.LogError("Failed setting EventSystem.current to unknown EventSystem " + value);
 			}
 		}
-		[field: SerializeField] public bool sendNavigationEvents { get; set; } = true;
 		[field: SerializeField] public int pixelDragThreshold { get; set; } = 10;
-		public GameObject currentSelectedGameObject => _selected;
-		public bool alreadySelecting => _selecting;
-		public bool isFocused => true;
 
 		protected override void OnEnable() { base.OnEnable(); _systems.Add(this); }
 		protected override void OnDisable() { _systems.Remove(this); base.OnDisable(); }
 		protected virtual void Update() { if (current == this) PointerInput.Process(this); }
 
-		public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
 		{
 			if (_selecting) { Debug.LogError("Attempting to select " + selected + " while already selecting an object."); return; }
@@ -104,22 +86,6 @@ namespace UnityEngine.EventSystems
 			_selected = selected;
 			ExecuteEvents.Execute(_selected, pointer, ExecuteEvents.selectHandler);
 			_selecting = false;
-		}
-
-		// With no input module, the pointer is the mouse (pointerId < 0) or the touch with that finger id, raycast now.
-		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-		public bool IsPointerOverGameObject(int pointerId)
-		{
-			PointerEventData data = new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition };
-			if (pointerId >= 0)
-			{
-				int i = System.Array.FindIndex(Input.touches, t => t.fingerId == pointerId);
-				if (i < 0) return false;
-				data.position = Input.touches[i].position;
-			}
-			List<RaycastResult> results = new List<RaycastResult>();
-			RaycastAll(data, results);
-			return results.Count > 0;
 		}
 
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)

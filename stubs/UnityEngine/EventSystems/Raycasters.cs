@@ -23,7 +23,6 @@ namespace UnityEngine.EventSystems
 		[NonSerialized] private Camera _camera;
 		[field: SerializeField] public LayerMask eventMask { get; set; } = -1;
 		public override Camera eventCamera { get { if (_camera == null) _camera = GetComponent<Camera>(); return _camera != null ? _camera : Camera.main; } }
-		public virtual int depth => eventCamera != null ? (int)eventCamera.depth : 0xFFFFFF;
 		public int finalEventMask => eventCamera != null ? eventCamera.cullingMask & eventMask : -1;
 
 		protected bool ComputeRayAndDistance(PointerEventData eventData, ref Ray ray, ref float distanceToClipPlane)

@@ -7,21 +7,17 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] protected readonly List<Delegate> _listeners = new List<Delegate>();
-		public void RemoveAllListeners() { _listeners.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { _listeners.Add(call); }
-		public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
 		public void Invoke() { foreach (UnityAction a in _listeners.ToArray()) a(); }
 	}
 
@@ -29,15 +25,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in _listeners.ToArray()) a(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { _listeners.Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { _listeners.Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in _listeners.ToArray()) a(arg0, arg1); }
 	}
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
 		float _x, _y, _w, _h;
 		public Rect(float x, float y, float width, float height) { _x = x; _y = y; _w = width; _h = height; }
 		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-		public static Rect zero => new Rect(0, 0, 0, 0);
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 		public float x { get => _x; set => _x = value; }
 		public float y { get => _y; set => _y = value; }
 		public float width { get => _w; set => _w = value; }
@@ -53,7 +51,6 @@ namespace UnityEngine
 		public void SetMinMax(Vector3 min, Vector3 max) { _extents = (max - min) * 0.5f; _center = min + _extents; }
 		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
 		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) => _extents += new Vector3(amount, amount, amount) * 0.5f;
 		public bool Contains(Vector3 p)
 		{
 			Vector3 a = min, b = max;
@@ -64,7 +61,6 @@ namespace UnityEngine
 			Vector3 a = min, b = max, c = o.min, d = o.max;
 			return a.x <= d.x && b.x >= c.x && a.y <= d.y && b.y >= c.y && a.z <= d.z && b.z >= c.z;
 		}
-		public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
 		public static bool operator ==(Bounds a, Bounds b) => a._center == b._center && a._extents == b._extents;
 		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 		public bool Equals(Bounds o) => _center.Equals(o._center) && _extents.Equals(o._extents);
@@ -95,8 +91,6 @@ namespace UnityEngine
 		public Vector3 normal { get => _normal; set => _normal = value; }
 		public float distance { get => _distance; set => _distance = value; }
 		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(_normal, p) + _distance;
-		public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0;
-		public Vector3 ClosestPointOnPlane(Vector3 p) => p - _normal * GetDistanceToPoint(p);
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vd = Vector3.Dot(ray.direction, _normal), nd = -Vector3.Dot(ray.origin, _normal) - _distance;
@@ -111,7 +105,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		int _mask;
-		public int value { get => _mask; set => _mask = value; }
 		public static implicit operator int(LayerMask m) => m._mask;
 		public static implicit operator LayerMask(int v) => new LayerMask { _mask = v };
 	}
@@ -119,10 +112,8 @@ namespace UnityEngine
 	[Serializable]
 	public class RectOffset
 	{
-		public int left, right, top, bottom;
+		public int left, right, top;
 		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
 		public int horizontal => left + right;
-		public int vertical => top + bottom;
 	}
 }

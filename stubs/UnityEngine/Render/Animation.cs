@@ -9,13 +9,7 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		[field: SerializeField] public float length { get; set; }
-		[field: SerializeField] public float frameRate { get; set; } = 60;
 		[field: SerializeField] public bool isLooping { get; set; }
-	}
-
-	public class RuntimeAnimatorController : Object
-	{
-		[field: SerializeField] public AnimationClip[] animationClips { get; set; } = Array.Empty<AnimationClip>();
 	}
 
 	public struct AnimatorStateInfo
@@ -24,9 +18,6 @@ namespace UnityEngine
 		public float normalizedTime { get; internal set; }
 		public float length { get; internal set; }
 		public float speed { get; internal set; }
-		public bool loop { get; internal set; }
-		public int shortNameHash => Animator.StringToHash(_name ?? "");
-		public int fullPathHash => Animator.StringToHash("Base Layer." + _name);
 		public bool IsName(string name) => _name != null && (name == _name || name.EndsWith("." + _name));
 	}
 
@@ -36,23 +27,11 @@ namespace UnityEngine
 		readonly Dictionary<int, AnimatorStateInfo> _states = new Dictionary<int, AnimatorStateInfo>();
 		[field: SerializeField] public float speed { get; set; } = 1;
 		[field: SerializeField] public AnimatorUpdateMode updateMode { get; set; }
-		[field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-
-		public static int StringToHash(string name)
-		{
-			uint h = 2166136261;
-			foreach (char c in name) h = (h ^ c) * 16777619;
-			return (int)h;
-		}
 
 		public void SetBool(string name, bool value) => _params[name] = value;
-		public bool GetBool(string name) => _params.TryGetValue(name, out var v) && v is bool b && b;
 		public void SetFloat(string name, float value) => _params[name] = value;
-		public float GetFloat(string name) => _params.TryGetValue(name, out var v) && v is float f ? f : 0;
 		public void SetInteger(string name, int value) => _params[name] = value;
-		public int GetInteger(string name) => _params.TryGetValue(name, out var v) && v is int i ? i : 0;
 		public void SetTrigger(string name) => _params[name] = true;
-		public void ResetTrigger(string name) => _params.Remove(name);
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
 		{
@@ -70,9 +49,7 @@ namespace UnityEngine
 				_states[l] = s;
 			}
 		}
-		public void StartPlayback() { }
 		public void StopPlayback() { }
-		public void Rebind() { _states.Clear(); _params.Clear(); }
 	}
 
 	public class Animation : Behaviour
@@ -85,7 +62,6 @@ namespace UnityEngine
 		public bool isPlaying => _playing != null && (_playing.isLooping || Time.time - _startTime < _playing.length);
 		public void AddClip(AnimationClip clip, string newName) { if (clip != null) _clips[newName] = clip; }
 		public AnimationClip GetClip(string name) => _clips.TryGetValue(name, out var c) ? c : null;
-		public bool Play() => Start(clip);
 		public bool Play(string animation) => Start(GetClip(animation));
 		bool Start(AnimationClip c)
 		{
@@ -93,38 +69,23 @@ namespace UnityEngine
 			_playing = c; _startTime = Time.time;
 			return true;
 		}
-		public bool IsPlaying(string name) => isPlaying && _clips.TryGetValue(name, out var c) && c == _playing;
 		public void Stop() => _playing = null;
 	}
 
 	public struct MinMaxCurve
 	{
-		public ParticleSystemCurveMode mode { get; set; }
 		public float constant { get => constantMax; set { constantMin = constantMax = value; } }
 		public float constantMin { get; set; }
 		public float constantMax { get; set; }
 		public MinMaxCurve(float constant) : this() { this.constant = constant; }
-		public MinMaxCurve(float min, float max) : this() { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
 		public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
-	}
-	public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
-
-	public struct MinMaxGradient
-	{
-		public Color color { get => colorMax; set { colorMin = colorMax = value; } }
-		public Color colorMin { get; set; }
-		public Color colorMax { get; set; }
-		public MinMaxGradient(Color color) : this() { this.color = color; }
-		public MinMaxGradient(Color min, Color max) : this() { colorMin = min; colorMax = max; }
-		public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
 	}
 
 	public class ParticleSystem : Component
 	{
 		float _duration = 5;
-		bool _loop = true, _playOnAwake = true;
-		MinMaxCurve _startLifetime = 5, _startSpeed = 5, _startSize = 1;
-		MinMaxGradient _startColor = Color.white;
+		bool _loop = true;
+		MinMaxCurve _startLifetime = 5;
 
 		public struct MainModule
 		{
@@ -132,17 +93,12 @@ namespace UnityEngine
 			internal MainModule(ParticleSystem s) { _s = s; }
 			public float duration { get => _s._duration; set => _s._duration = value; }
 			public bool loop { get => _s._loop; set => _s._loop = value; }
-			public bool playOnAwake { get => _s._playOnAwake; set => _s._playOnAwake = value; }
 			public MinMaxCurve startLifetime { get => _s._startLifetime; set => _s._startLifetime = value; }
-			public MinMaxCurve startSpeed { get => _s._startSpeed; set => _s._startSpeed = value; }
-			public MinMaxCurve startSize { get => _s._startSize; set => _s._startSize = value; }
-			public MinMaxGradient startColor { get => _s._startColor; set => _s._startColor = value; }
 		}
 
 		public MainModule main => new MainModule(this);
 		public bool isPlaying { get; private set; }
 		public bool isPaused { get; private set; }
-		public bool isStopped => !isPlaying && !isPaused;
 		public float time { get; set; }
 		[field: SerializeField] public bool useAutoRandomSeed { get; set; } = true;
 		[field: SerializeField] public uint randomSeed { get; set; }
@@ -153,7 +109,6 @@ namespace UnityEngine
 		public void Stop(bool withChildren) { isPlaying = false; isPaused = false; time = 0; }
 		public void Pause() => Pause(true);
 		public void Pause(bool withChildren) { if (isPlaying) { isPlaying = false; isPaused = true; } }
-		public void Clear(bool withChildren = true) { }
 		public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true)
 		{
 			time = restart ? t : time + t;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		static readonly List<Camera> _all = new List<Camera>();
@@ -21,7 +19,6 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public static Camera[] allCameras { get { _all.RemoveAll(c => c == null); return _all.FindAll(c => c.isActiveAndEnabled).ToArray(); } }
 
 		[field: SerializeField] public bool orthographic { get; set; }
 		[field: SerializeField] public float orthographicSize { get; set; } = 5;
@@ -29,13 +26,11 @@ namespace UnityEngine
 		[field: SerializeField] public float nearClipPlane { get; set; } = 0.3f;
 		[field: SerializeField] public float farClipPlane { get; set; } = 1000;
 		[field: SerializeField] public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-		[field: SerializeField] public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		[field: SerializeField] public RenderTexture targetTexture { get; set; }
 		[field: SerializeField] public int cullingMask { get; set; } = -1;
 		[field: SerializeField] public float depth { get; set; }
 		[field: SerializeField] public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public float aspect { get => _aspect ?? (pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1); set => _aspect = value; }
-		public void ResetAspect() => _aspect = null;
 		int TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;
 		int TargetHeight => targetTexture != null ? targetTexture.height : Screen.height;
 		public Rect pixelRect => new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight);
@@ -123,7 +118,6 @@ namespace UnityEngine
 			world = ray.GetPoint(enter);
 			return true;
 		}
-		public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint) => LocalPoint(rect, screenPoint, cam, out worldPoint);
 		public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
 		{
 			localPoint = Vector2.zero;
@@ -134,6 +128,5 @@ namespace UnityEngine
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 			=> ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 p) && rect.rect.Contains(p);
-		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? new Vector2(worldPoint.x, worldPoint.y) : (Vector2)cam.WorldToScreenPoint(worldPoint);
 	}
 }

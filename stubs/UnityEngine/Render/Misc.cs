@@ -1,40 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): audio, asset bundles (there are none: loads give an empty bundle), cursor, system info, immediate-mode GUI and namespaces the scripts import; nothing plays or draws.
+// Stand-in for the Unity engine (UnityEngine): asset bundles (there are none: loads give an empty bundle), cursor, system info, immediate-mode GUI and namespaces the scripts import; nothing is drawn.
 using System;
 
 namespace UnityEngine
 {
-	public class AudioClip : Object
-	{
-		[field: SerializeField] public float length { get; set; }
-		[field: SerializeField] public int frequency { get; set; } = 44100;
-		[field: SerializeField] public int channels { get; set; } = 2;
-		public int samples => (int)(length * frequency);
-	}
-
-	public class AudioSource : Behaviour
-	{
-		[field: SerializeField] public AudioClip clip { get; set; }
-		[field: SerializeField] public float volume { get; set; } = 1;
-		[field: SerializeField] public float pitch { get; set; } = 1;
-		[field: SerializeField] public bool loop { get; set; }
-		[field: SerializeField] public bool mute { get; set; }
-		[field: SerializeField] public bool playOnAwake { get; set; } = true;
-		[field: SerializeField] public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-		public bool isPlaying { get; private set; }
-		public float time { get; set; }
-		public void Play() { isPlaying = clip != null; time = 0; }
-		public void Stop() { isPlaying = false; time = 0; }
-		public void Pause() => isPlaying = false;
-		public void UnPause() => isPlaying = clip != null;
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { }
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1;
-		public static bool pause { get; set; }
-	}
-
 	public class AssetBundle : Object
 	{
 		static AssetBundle Empty(string name) => new AssetBundle { name = name ?? "" };
@@ -45,9 +13,7 @@ namespace UnityEngine
 		public Object LoadAsset(string name) => null;
 		public T LoadAsset<T>(string name) where T : Object => null;
 		public Object[] LoadAllAssets() => Array.Empty<Object>();
-		public T[] LoadAllAssets<T>() where T : Object => Array.Empty<T>();
 		public AssetBundleRequest LoadAssetAsync(string name) => new AssetBundleRequest(null, Array.Empty<Object>());
-		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => LoadAssetAsync(name);
 		public AssetBundleRequest LoadAllAssetsAsync() => new AssetBundleRequest(null, Array.Empty<Object>());
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
@@ -107,28 +73,12 @@ namespace UnityEngine
 namespace UnityEngine.Audio
 {
 	public class AudioMixerGroup : Object { }
-	public class AudioMixer : Object
-	{
-		readonly System.Collections.Generic.Dictionary<string, float> _values = new System.Collections.Generic.Dictionary<string, float>();
-		public bool SetFloat(string name, float value) { _values[name] = value; return true; }
-		public bool GetFloat(string name, out float value) => _values.TryGetValue(name, out value);
-	}
-}
-
-namespace UnityEngine.Timeline
-{
-	public class TimelineAsset : ScriptableObject { }
 }
 
 namespace UnityEngine.Assertions
 {
-	public class AssertionException : Exception { public AssertionException(string message) : base(message) { } }
 	public static class Assert
 	{
-		public static void IsTrue(bool condition, string message = null) { if (!condition) throw new AssertionException(message ?? "Assertion failed: expected true"); }
-		public static void IsFalse(bool condition, string message = null) => IsTrue(!condition, message);
-		public static void IsNotNull(object value, string message = null) => IsTrue(value != null && !(value is Object o && o == null), message ?? "Assertion failed: value is null");
-		public static void AreEqual<T>(T expected, T actual, string message = null) => IsTrue(Equals(expected, actual), message ?? $"Assertion failed: expected {expected}, got {actual}");
 	}
 }
 
@@ -141,6 +91,5 @@ namespace Unity.Collections.LowLevel.Unsafe
 {
 	public static class UnsafeUtility
 	{
-		public static int SizeOf<T>() where T : struct => System.Runtime.InteropServices.Marshal.SizeOf<T>();
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public Collider() { All.Add(this); }
 		[field: SerializeField] public bool enabled { get; set; } = true;
 		[field: SerializeField] public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 		internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
 		internal Bounds LocalToWorld(Bounds local)
@@ -81,7 +80,6 @@ namespace UnityEngine
 			get { if (_mesh == null) { var f = GetComponent<MeshFilter>(); if (f != null) _mesh = f.sharedMesh; } return _mesh; }
 			set => _mesh = value;
 		}
-		[field: SerializeField] public bool convex { get; set; }
 		public override Bounds bounds => sharedMesh == null ? base.bounds : LocalToWorld(sharedMesh.bounds);
 		internal override bool Intersect(Ray ray, out float distance)
 		{
@@ -107,37 +105,21 @@ namespace UnityEngine
 		}
 	}
 
-	public class Rigidbody : Component
-	{
-		[field: SerializeField] public Vector3 velocity { get; set; }
-		[field: SerializeField] public bool isKinematic { get; set; }
-		[field: SerializeField] public float mass { get; set; } = 1;
-		public Vector3 position { get => transform.position; set => transform.position = value; }
-		public void MovePosition(Vector3 position) => transform.position = position;
-	}
-
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public class Collision
 	{
-		public Collider collider { get; internal set; }
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int IgnoreRaycastLayer = 4;
 		public static bool queriesHitTriggers { get; set; } = true;
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -152,15 +134,6 @@ namespace UnityEngine
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			var hits = RaycastAll(ray, maxDistance, layerMask);
-			hitInfo = hits.Length > 0 ? hits[0] : default;
-			return hits.Length > 0;
-		}
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
 	}
 	#endregion
 
@@ -220,29 +193,6 @@ namespace UnityEngine
 			}
 			return best;
 		}
-		internal virtual bool Raycast2D(Vector2 origin, Vector2 dir, out float distance)
-		{
-			distance = 0;
-			if (ContainsWorld(new Vector3(origin.x, origin.y, transform.position.z))) return true;
-			Vector2[] s = LocalShape;
-			if (s == null) return false;
-			Vector3 z = new Vector3(0, 0, transform.position.z);
-			Vector2 o = (Vector2)transform.InverseTransformPoint((Vector3)origin + z) - offset;
-			Vector2 d = (Vector2)transform.InverseTransformPoint((Vector3)(origin + dir) + z) - offset - o;
-			float best = float.PositiveInfinity;
-			int n = Closed ? s.Length : s.Length - 1;
-			for (int i = 0; i < n; i++)
-			{
-				Vector2 a = s[i], e = s[(i + 1) % s.Length] - a;
-				float den = d.x * e.y - d.y * e.x;
-				if (Mathf.Abs(den) < 1e-12f) continue;
-				Vector2 ao = a - o;
-				float t = (ao.x * e.y - ao.y * e.x) / den, u = (ao.x * d.y - ao.y * d.x) / den;
-				if (t >= 0 && u >= 0 && u <= 1) best = Math.Min(best, t);
-			}
-			distance = best;
-			return !float.IsPositiveInfinity(best);
-		}
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -259,44 +209,11 @@ namespace UnityEngine
 		public override Bounds bounds => new Bounds(WorldCenter, new Vector3(2 * WorldRadius, 2 * WorldRadius, 0));
 		internal override bool ContainsWorld(Vector3 world) => ((Vector2)(world - WorldCenter)).sqrMagnitude <= WorldRadius * WorldRadius;
 		internal override float Distance(Vector2 point) => Math.Max(0, (point - (Vector2)WorldCenter).magnitude - WorldRadius);
-		internal override bool Raycast2D(Vector2 origin, Vector2 dir, out float distance)
-		{
-			Vector2 oc = origin - (Vector2)WorldCenter, d = dir.normalized;
-			float r = WorldRadius, b = Vector2.Dot(oc, d), c = oc.sqrMagnitude - r * r, disc = b * b - c;
-			distance = 0;
-			if (c <= 0) return true;
-			if (disc < 0 || -b - MathF.Sqrt(disc) < 0) return false;
-			distance = -b - MathF.Sqrt(disc);
-			return true;
-		}
-	}
-
-	public class PolygonCollider2D : Collider2D
-	{
-		[field: SerializeField] public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-		public int pathCount => 1;
-		public Vector2[] GetPath(int index) => points;
-		public void SetPath(int index, Vector2[] path) => points = path;
-		internal override Vector2[] LocalShape => points;
-	}
-
-	public class EdgeCollider2D : Collider2D
-	{
-		[field: SerializeField] public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-		public int pointCount => points.Length;
-		internal override Vector2[] LocalShape => points;
-		internal override bool Closed => false;
 	}
 
 	public class Rigidbody2D : Component
 	{
 		[field: SerializeField] public RigidbodyType2D bodyType { get; set; }
-		public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-		[field: SerializeField] public Vector2 velocity { get; set; }
-		[field: SerializeField] public float gravityScale { get; set; } = 1;
-		[field: SerializeField] public float mass { get; set; } = 1;
-		public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-		public void MovePosition(Vector2 position) => this.position = position;
 		public int attachedColliderCount => Attached().Count;
 		public int GetAttachedColliders(Collider2D[] results)
 		{
@@ -304,7 +221,6 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) results[i] = a[i];
 			return n;
 		}
-		public int GetAttachedColliders(List<Collider2D> results) { results.Clear(); results.AddRange(Attached()); return results.Count; }
 		List<Collider2D> Attached()
 		{
 			var l = new List<Collider2D>();
@@ -321,26 +237,16 @@ namespace UnityEngine
 		public Vector2 centroid { get; internal set; }
 		public float distance { get; internal set; }
 		public float fraction { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public class Collision2D
 	{
-		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int IgnoreRaycastLayer = 4;
 		public static bool queriesHitTriggers { get; set; } = true;
-		public static bool queriesStartInColliders { get; set; } = true;
 
 		static List<Collider2D> Candidates(int mask, float minDepth, float maxDepth)
 		{
@@ -354,14 +260,6 @@ namespace UnityEngine
 			}
 			l.Sort((a, b) => a.transform.position.z.CompareTo(b.transform.position.z));
 			return l;
-		}
-
-		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-			=> Candidates(layerMask, minDepth, maxDepth).FindAll(c => c.OverlapPoint(point)).ToArray();
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			var a = OverlapPointAll(point, layerMask, minDepth, maxDepth);
-			return a.Length > 0 ? a[0] : null;
 		}
 
 		public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -378,30 +276,6 @@ namespace UnityEngine
 		{
 			var a = OverlapAreaAll(pointA, pointB, layerMask, minDepth, maxDepth);
 			return a.Length > 0 ? a[0] : null;
-		}
-
-		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-			=> Candidates(layerMask, minDepth, maxDepth).FindAll(c => c.Distance(point) <= radius).ToArray();
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			var a = OverlapCircleAll(point, radius, layerMask, minDepth, maxDepth);
-			return a.Length > 0 ? a[0] : null;
-		}
-
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			var hits = new List<RaycastHit2D>();
-			Vector2 dir = direction.normalized;
-			foreach (var c in Candidates(layerMask, minDepth, maxDepth))
-				if (c.Raycast2D(origin, dir, out float d) && d <= distance && (d > 0 || queriesStartInColliders))
-					hits.Add(new RaycastHit2D { collider = c, distance = d, point = origin + dir * d, centroid = origin + dir * d, normal = -dir, fraction = float.IsPositiveInfinity(distance) ? 0 : d / distance });
-			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-			return hits.ToArray();
-		}
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
-		{
-			var a = RaycastAll(origin, direction, distance, layerMask, minDepth, maxDepth);
-			return a.Length > 0 ? a[0] : default;
 		}
 
 		public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -421,11 +295,6 @@ namespace UnityEngine
 			}
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
-		}
-		public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			var a = GetRayIntersectionAll(ray, distance, layerMask);
-			return a.Length > 0 ? a[0] : default;
 		}
 	}
 	#endregion

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): renderers, meshes and text meshes that hold what is set on them; nothing is drawn.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -12,7 +11,6 @@ namespace UnityEngine
 		Material[] _shared = new Material[1];
 		[NonSerialized] bool _instanced;
 		[field: SerializeField] public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		[field: SerializeField] public int sortingOrder { get; set; }
 		[field: SerializeField] public string sortingLayerName { get; set; } = "Default";
 		[field: SerializeField] public int sortingLayerID { get; set; }
@@ -46,8 +44,6 @@ namespace UnityEngine
 		public Vector2 size { get => _size; set => _size = value; }
 		[field: SerializeField] public SpriteDrawMode drawMode { get; set; }
 		[field: SerializeField] public SpriteMaskInteraction maskInteraction { get; set; }
-		[field: SerializeField] public bool flipX { get; set; }
-		[field: SerializeField] public bool flipY { get; set; }
 		public override Bounds bounds
 		{
 			get
@@ -67,7 +63,6 @@ namespace UnityEngine
 	public class SpriteMask : Renderer
 	{
 		[field: SerializeField] public Sprite sprite { get; set; }
-		[field: SerializeField] public float alphaCutoff { get; set; } = 0.2f;
 		public override Bounds bounds => sprite == null ? base.bounds : WorldBounds(sprite.bounds);
 	}
 
@@ -76,14 +71,8 @@ namespace UnityEngine
 		Vector3[] _positions = new Vector3[2];
 		public int positionCount { get => _positions.Length; set => Array.Resize(ref _positions, Math.Max(0, value)); }
 		[field: SerializeField] public float widthMultiplier { get; set; } = 1;
-		[field: SerializeField] public float startWidth { get; set; } = 1;
-		[field: SerializeField] public float endWidth { get; set; } = 1;
-		[field: SerializeField] public Color startColor { get; set; } = Color.white;
-		[field: SerializeField] public Color endColor { get; set; } = Color.white;
 		[field: SerializeField] public bool useWorldSpace { get; set; } = true;
-		[field: SerializeField] public bool loop { get; set; }
 		public void SetPosition(int index, Vector3 position) => _positions[index] = position;
-		public Vector3 GetPosition(int index) => _positions[index];
 		public void SetPositions(Vector3[] positions) => Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
 		public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, _positions.Length); Array.Copy(_positions, positions, n); return n; }
 		public override Bounds bounds
@@ -103,17 +92,10 @@ namespace UnityEngine
 	{
 		Vector3[] _vertices = Array.Empty<Vector3>();
 		public Vector3[] vertices { get => (Vector3[])_vertices.Clone(); set => _vertices = (Vector3[])value.Clone(); }
-		public int vertexCount => _vertices.Length;
 		[field: SerializeField] public int[] triangles { get; set; } = Array.Empty<int>();
 		[field: SerializeField] public Vector2[] uv { get; set; } = Array.Empty<Vector2>();
 		[field: SerializeField] public Vector3[] normals { get; set; } = Array.Empty<Vector3>();
-		[field: SerializeField] public Color[] colors { get; set; } = Array.Empty<Color>();
 		[field: SerializeField] public Bounds bounds { get; set; }
-		public void Clear() { _vertices = Array.Empty<Vector3>(); triangles = Array.Empty<int>(); uv = Array.Empty<Vector2>(); normals = Array.Empty<Vector3>(); colors = Array.Empty<Color>(); }
-		public void SetVertices(List<Vector3> v) => _vertices = v.ToArray();
-		public void SetTriangles(int[] t, int submesh) => triangles = (int[])t.Clone();
-		public void SetUVs(int channel, List<Vector2> u) => uv = u.ToArray();
-		public void SetColors(List<Color> c) => colors = c.ToArray();
 		public void RecalculateNormals() { normals = new Vector3[_vertices.Length]; Array.Fill(normals, Vector3.back); }
 		public void RecalculateBounds()
 		{
@@ -122,7 +104,6 @@ namespace UnityEngine
 			foreach (var v in _vertices) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void MarkDynamic() { }
 		internal static void AddPrimitive(GameObject go, PrimitiveType type)
 		{
 			var m = type == PrimitiveType.Quad ? CreateQuad() : new Mesh { name = type.ToString(), bounds = new Bounds(Vector3.zero, type == PrimitiveType.Plane ? new Vector3(10, 0, 10) : Vector3.one) };
@@ -148,7 +129,6 @@ namespace UnityEngine
 	{
 		Mesh _mesh;
 		public Mesh sharedMesh { get => _mesh; set => _mesh = value; }
-		public Mesh mesh { get => _mesh ??= new Mesh(); set => _mesh = value; }
 	}
 
 	public class MeshRenderer : Renderer
@@ -167,7 +147,6 @@ namespace UnityEngine
 	{
 		[field: SerializeField] public string text { get; set; } = "";
 		[field: SerializeField] public Color color { get; set; } = Color.white;
-		[field: SerializeField] public int fontSize { get; set; }
 	}
 }
 

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, R16 = 9, BGRA32 = 14, RGBAFloat = 20 }
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, ARGBFloat = 11, R8 = 16 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
 	public class Texture : Object
 	{
@@ -15,8 +13,6 @@ namespace UnityEngine
 		internal Color[] _pixels;
 		public virtual int width => _width;
 		public virtual int height => _height;
-		[field: SerializeField] public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		[field: SerializeField] public TextureWrapMode wrapMode { get; set; }
 		internal Color[] Pixels => _pixels ??= new Color[Math.Max(0, _width * _height)];
 		internal Color Sample(int x, int y) => _width <= 0 || _height <= 0 ? default : Pixels[Math.Clamp(y, 0, _height - 1) * _width + Math.Clamp(x, 0, _width - 1)];
 		internal void CopyFrom(Texture src)
@@ -38,12 +34,8 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) { _width = width; _height = height; format = textureFormat; }
 		public Color GetPixel(int x, int y) => Sample(x, y);
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < _width && y < _height) Pixels[y * _width + x] = c; }
-		public Color[] GetPixels() => (Color[])Pixels.Clone();
 		public Color32[] GetPixels32() => Array.ConvertAll(Pixels, c => (Color32)c);
-		public void SetPixels(Color[] colors) => Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
-		public void SetPixels32(Color32[] colors) { var p = Pixels; for (int i = 0; i < Math.Min(colors.Length, p.Length); i++) p[i] = colors[i]; }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
 		{
 			RenderTexture src = RenderTexture.active;
@@ -72,7 +64,6 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { _width = width; _height = height; this.depth = depth; this.format = format; }
 		public bool Create() => _created = true;
-		public bool IsCreated() => _created;
 		public void Release() { _created = false; _pixels = null; }
 	}
 
@@ -80,7 +71,6 @@ namespace UnityEngine
 	{
 		[field: SerializeField] public Texture2D texture { get; private set; }
 		[field: SerializeField] public Rect rect { get; private set; }
-		public Rect textureRect => rect;
 		[field: SerializeField] public Vector2 pivot { get; private set; }
 		[field: SerializeField] public float pixelsPerUnit { get; private set; } = 100;
 		public Sprite() : this(new Texture2D(), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 4) { }
@@ -93,16 +83,12 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
 		static readonly Dictionary<string, Color> _globals = new Dictionary<string, Color>();
-		static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
 		public static Shader Find(string name)
 		{
 			if (!_shaders.TryGetValue(name, out var s) || s == null) _shaders[name] = s = new Shader { name = name };
 			return s;
 		}
-		public static int PropertyToID(string name) { if (!_ids.TryGetValue(name, out int id)) _ids[name] = id = _ids.Count + 1; return id; }
-		internal static string IdName(int id) { foreach (var kv in _ids) if (kv.Value == id) return kv.Key; return "#" + id; }
 		public static void SetGlobalColor(string name, Color value) => _globals[name] = value;
-		public static Color GetGlobalColor(string name) => _globals.TryGetValue(name, out var c) ? c : default;
 	}
 
 	public class Material : Object
@@ -117,25 +103,14 @@ namespace UnityEngine
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-		public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-		public bool HasProperty(string n) => _props.ContainsKey(n);
 		public void SetColor(string n, Color v) => _props[n] = v;
 		public Color GetColor(string n) => Get(n, Color.white);
 		public void SetFloat(string n, float v) => _props[n] = v;
-		public float GetFloat(string n) => Get(n, 0f);
-		public void SetInt(string n, int v) => _props[n] = (float)v;
-		public int GetInt(string n) => (int)Get(n, 0f);
-		public void SetVector(string n, Vector4 v) => _props[n] = v;
-		public Vector4 GetVector(string n) => Get(n, default(Vector4));
 		public void SetTexture(string n, Texture v) => _props[n] = v;
 		public Texture GetTexture(string n) => Get<Texture>(n, null);
 		public void SetTextureOffset(string n, Vector2 v) => _props[n + "_ST.offset"] = v;
 		public Vector2 GetTextureOffset(string n) => Get(n + "_ST.offset", Vector2.zero);
 		public void SetTextureScale(string n, Vector2 v) => _props[n + "_ST.scale"] = v;
-		public Vector2 GetTextureScale(string n) => Get(n + "_ST.scale", Vector2.one);
-		public void SetColor(int id, Color v) => SetColor(Shader.IdName(id), v);
-		public void SetFloat(int id, float v) => SetFloat(Shader.IdName(id), v);
-		public void SetTexture(int id, Texture v) => SetTexture(Shader.IdName(id), v);
 	}
 
 	public static class Graphics
@@ -143,7 +118,6 @@ namespace UnityEngine
 		public static void Blit(Texture source, RenderTexture dest) { if (dest != null && source != null) dest.CopyFrom(source); }
 		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { if (mat == null) Blit(source, dest); }
 		public static void SetRenderTarget(RenderTexture rt) => RenderTexture.active = rt;
-		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { }
 	}
 
 	public static class GL
@@ -162,7 +136,6 @@ namespace UnityEngine
 		public static void DrawCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 
 	public static class ScreenCapture

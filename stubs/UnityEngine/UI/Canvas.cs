@@ -4,15 +4,12 @@ namespace UnityEngine
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum HorizontalWrapMode { Wrap, Overflow }
-	public enum VerticalWrapMode { Truncate, Overflow }
 
 	public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 
 	public sealed class Font : Object
 	{
 		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -25,12 +22,9 @@ namespace UnityEngine
 		public RenderMode renderMode { get => _renderMode; set { _renderMode = value; DriveRoot(); } }
 		public Camera worldCamera { get => _worldCamera; set { _worldCamera = value; DriveRoot(); } }
 		public float scaleFactor { get => _scaleFactor; set { _scaleFactor = value; DriveRoot(); } }
-		public float planeDistance { get => _planeDistance; set { _planeDistance = value; DriveRoot(); } }
 		[field: SerializeField] public int sortingOrder { get; set; }
-		[field: SerializeField] public string sortingLayerName { get; set; } = "Default";
 		[field: SerializeField] public int sortingLayerID { get; set; }
 		[field: SerializeField] public bool overrideSorting { get; set; }
-		[field: SerializeField] public bool pixelPerfect { get; set; }
 		[field: SerializeField] public float referencePixelsPerUnit { get; set; } = 100;
 		public int renderOrder => 0;
 		public Canvas rootCanvas
@@ -88,10 +82,7 @@ namespace UnityEngine
 	{
 		[System.NonSerialized] private Color _color = Color.white;
 		public bool cull { get; set; }
-		public bool cullTransparentMesh { get; set; }
 		public Color GetColor() => _color;
 		public void SetColor(Color color) => _color = color;
-		public float GetAlpha() => _color.a;
-		public void SetAlpha(float alpha) => _color.a = alpha;
 	}
 }

@@ -7,9 +7,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(Canvas))]
 	public class GraphicRaycaster : BaseRaycaster
 	{
-		public enum BlockingObjects { None, TwoD, ThreeD, All }
 		[field: SerializeField] public bool ignoreReversedGraphics { get; set; } = true;
-		[field: SerializeField] public BlockingObjects blockingObjects { get; set; }
 		private Canvas Canvas => GetComponent<Canvas>();
 		public override Camera eventCamera
 		{

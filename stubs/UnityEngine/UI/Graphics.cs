@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -21,22 +20,14 @@ namespace UnityEngine.UI
 		public virtual Color color { get => _color; set => _color = value; }
 		public virtual Material material { get => _material != null ? _material : defaultMaterial; set => _material = value; }
 		public virtual Material materialForRendering => material;
-		public virtual Texture mainTexture => null;
 		[field: SerializeField] public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform => transform as RectTransform;
 		public Canvas canvas => GetComponentsInParent<Canvas>().FirstOrDefault(c => c.isActiveAndEnabled);
 		public CanvasRenderer canvasRenderer { get { if (!_canvasRenderer) _canvasRenderer = GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); return _canvasRenderer; } }
-		// Draw order within the root canvas: hierarchy order, later siblings in front.
-		public int depth { get { Canvas c = canvas; return c == null ? -1 : Array.IndexOf(c.rootCanvas.GetComponentsInChildren<Graphic>(), this); } }
 
-		public virtual void SetAllDirty() { }
-		public virtual void SetLayoutDirty() { }
 		public virtual void SetVerticesDirty() { }
-		public virtual void SetMaterialDirty() { }
-		public virtual void SetNativeSize() { }
 
 		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => CrossFadeColor(new Color(1, 1, 1, alpha), duration, ignoreTimeScale, true, false);
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
 		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
 		{
 			if (!useRGB && !useAlpha) return;
@@ -85,46 +76,19 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[field: SerializeField] public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 		[SerializeField] private float _fillAmount = 1;
-		[NonSerialized] private Sprite _overrideSprite;
 		[field: SerializeField] public Sprite sprite { get; set; }
-		public Sprite overrideSprite { get => _overrideSprite != null ? _overrideSprite : sprite; set => _overrideSprite = value; }
-		[field: SerializeField] public Type type { get; set; }
-		[field: SerializeField] public bool preserveAspect { get; set; }
-		[field: SerializeField] public bool fillCenter { get; set; } = true;
-		[field: SerializeField] public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-		[field: SerializeField] public bool fillClockwise { get; set; } = true;
-		[field: SerializeField] public int fillOrigin { get; set; }
-		[field: SerializeField] public float alphaHitTestMinimumThreshold { get; set; }
 		public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
-		public float pixelsPerUnit { get { Canvas c = canvas; return (sprite != null ? sprite.pixelsPerUnit : 100) / (c != null ? c.referencePixelsPerUnit : 100); } }
-		public override Texture mainTexture => overrideSprite != null ? overrideSprite.texture : null;
-		public override void SetNativeSize()
-		{
-			if (overrideSprite == null) return;
-			rectTransform.anchorMax = rectTransform.anchorMin;
-			rectTransform.sizeDelta = overrideSprite.rect.size / pixelsPerUnit;
-		}
 	}
 
 	public class RawImage : MaskableGraphic
 	{
 		[field: SerializeField] public Texture texture { get; set; }
 		[field: SerializeField] public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
-		public override Texture mainTexture => texture;
-		public override void SetNativeSize()
-		{
-			if (texture == null) return;
-			rectTransform.anchorMax = rectTransform.anchorMin;
-			rectTransform.sizeDelta = new Vector2(texture.width * uvRect.width, texture.height * uvRect.height);
-		}
 	}
 
 	public class Text : MaskableGraphic
@@ -136,25 +100,5 @@ namespace UnityEngine.UI
 		[field: SerializeField] public FontStyle fontStyle { get; set; }
 		[field: SerializeField] public TextAnchor alignment { get; set; }
 		[field: SerializeField] public bool alignByGeometry { get; set; }
-		[field: SerializeField] public float lineSpacing { get; set; } = 1;
-		[field: SerializeField] public bool supportRichText { get; set; } = true;
-		[field: SerializeField] public bool resizeTextForBestFit { get; set; }
-		[field: SerializeField] public int resizeTextMinSize { get; set; } = 10;
-		[field: SerializeField] public int resizeTextMaxSize { get; set; } = 40;
-		[field: SerializeField] public HorizontalWrapMode horizontalOverflow { get; set; }
-		[field: SerializeField] public VerticalWrapMode verticalOverflow { get; set; }
-		public override Texture mainTexture => null;
-
-		// A plain estimate: each character half the font size wide, each line one font size times the spacing high.
-		private string[] Lines => (supportRichText ? Regex.Replace(text, "<[^>]*>", "") : text).Split('\n');
-		public virtual float preferredWidth => Lines.Max(l => l.Length) * fontSize * 0.5f;
-		public virtual float preferredHeight
-		{
-			get
-			{
-				float w = horizontalOverflow == HorizontalWrapMode.Wrap && rectTransform.rect.width > 0 ? rectTransform.rect.width : float.PositiveInfinity;
-				return Lines.Sum(l => Mathf.Max(1, Mathf.CeilToInt(l.Length * fontSize * 0.5f / w))) * fontSize * lineSpacing;
-			}
-		}
 	}
 }

@@ -5,41 +5,27 @@ namespace UnityEngine.UI
 {
 	public class LayoutElement : UIBehaviour
 	{
-		[field: SerializeField] public bool ignoreLayout { get; set; }
-		[field: SerializeField] public float minWidth { get; set; } = -1;
 		[field: SerializeField] public float minHeight { get; set; } = -1;
 		[field: SerializeField] public float preferredWidth { get; set; } = -1;
 		[field: SerializeField] public float preferredHeight { get; set; } = -1;
-		[field: SerializeField] public float flexibleWidth { get; set; } = -1;
-		[field: SerializeField] public float flexibleHeight { get; set; } = -1;
-		[field: SerializeField] public int layoutPriority { get; set; } = 1;
 	}
 
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class LayoutGroup : UIBehaviour
 	{
 		[field: SerializeField] public RectOffset padding { get; set; } = new RectOffset();
-		[field: SerializeField] public TextAnchor childAlignment { get; set; }
 	}
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
 		[field: SerializeField] public float spacing { get; set; }
-		[field: SerializeField] public bool childForceExpandWidth { get; set; } = true;
-		[field: SerializeField] public bool childForceExpandHeight { get; set; } = true;
-		[field: SerializeField] public bool childControlWidth { get; set; } = true;
-		[field: SerializeField] public bool childControlHeight { get; set; } = true;
 	}
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class GridLayoutGroup : LayoutGroup
 	{
-		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-		public enum Axis { Horizontal, Vertical }
 		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
 		[field: SerializeField] public Vector2 cellSize { get; set; } = new Vector2(100, 100);
 		[field: SerializeField] public Vector2 spacing { get; set; }
-		[field: SerializeField] public Corner startCorner { get; set; }
-		[field: SerializeField] public Axis startAxis { get; set; }
 		[field: SerializeField] public Constraint constraint { get; set; }
 		[field: SerializeField] public int constraintCount { get; set; } = 2;
 
@@ -60,18 +46,9 @@ namespace UnityEngine.UI
 		}
 	}
 
-	[RequireComponent(typeof(RectTransform))]
-	public class ContentSizeFitter : UIBehaviour
-	{
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
-		[field: SerializeField] public FitMode horizontalFit { get; set; }
-		[field: SerializeField] public FitMode verticalFit { get; set; }
-	}
-
 	public static class LayoutRebuilder
 	{
 		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
 	}
 
 	// Sets the scale factor of its root screen-space canvas from the screen size each frame.
@@ -109,22 +86,17 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Mask : UIBehaviour, ICanvasRaycastFilter
 	{
-		[field: SerializeField] public bool showMaskGraphic { get; set; } = true;
 		public RectTransform rectTransform => transform as RectTransform;
-		public Graphic graphic => GetComponent<Graphic>();
-		public virtual bool MaskEnabled() => IsActive() && graphic != null;
 		public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => !isActiveAndEnabled || RectTransformUtility.RectangleContainsScreenPoint(rectTransform, sp, eventCamera);
 	}
 
 	public abstract class BaseMeshEffect : UIBehaviour
 	{
-		public Graphic graphic => GetComponent<Graphic>();
 	}
 	public class Shadow : BaseMeshEffect
 	{
 		[field: SerializeField] public Color effectColor { get; set; } = new Color(0, 0, 0, 0.5f);
 		[field: SerializeField] public Vector2 effectDistance { get; set; } = new Vector2(1, -1);
-		[field: SerializeField] public bool useGraphicAlpha { get; set; } = true;
 	}
 	public class Outline : Shadow { }
 }

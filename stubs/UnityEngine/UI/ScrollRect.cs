@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
 	[RequireComponent(typeof(RectTransform))]
-	public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public enum MovementType { Unrestricted, Elastic, Clamped }
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -18,7 +18,6 @@ namespace UnityEngine.UI
 		[field: SerializeField] public float elasticity { get; set; } = 0.1f;
 		[field: SerializeField] public bool inertia { get; set; } = true;
 		[field: SerializeField] public float decelerationRate { get; set; } = 0.135f;
-		[field: SerializeField] public float scrollSensitivity { get; set; } = 1;
 		[SerializeField] private ScrollRectEvent _onValueChanged = new ScrollRectEvent();
 		public ScrollRectEvent onValueChanged { get => _onValueChanged; set => _onValueChanged = value; }
 		[NonSerialized] private Vector2 _velocity, _pointerStart, _contentStart, _prevPosition;
@@ -65,7 +64,6 @@ namespace UnityEngine.UI
 			content.anchoredPosition = p;
 			_velocity[axis] = 0;
 		}
-		public virtual void StopMovement() { _velocity = Vector2.zero; }
 
 		private Vector2 CalculateOffset(Vector2 delta)
 		{
@@ -128,7 +126,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public virtual void OnInitializePotentialDrag(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) _velocity = Vector2.zero; }
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
 			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || content == null) return;
