@@ -14,38 +14,10 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { _seconds = seconds; }
 	}
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		private readonly float _until;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; _until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-		public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting { get { return !_predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		private readonly Func<bool> _predicate;
-		public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting { get { return _predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; } = true;
 		public event Action<AsyncOperation> completed;
 		internal void Complete() { progress = 1f; isDone = true; completed?.Invoke(this); }
@@ -63,7 +35,6 @@ namespace UnityEngine
 		private static long _waits;
 		internal long WaitOrder { get; private set; }
 		internal IEnumerator Routine { get; }
-		internal string MethodName { get; set; }
 		internal bool Done { get; private set; }
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
