@@ -406,6 +406,6 @@ public class ChapterTests1 : TestBase
 		Press(Get<NavButton>(level, "_endButton"));
 
 		AssertCompleted("drifting");
-		Assert.True(!Debug.Messages.Any(m => m.type == LogType.Exception), Errors());
+		AssertNoException();
 	}
 }

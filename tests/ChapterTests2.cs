@@ -326,7 +326,7 @@ public class ChapterTests2 : TestBase
 		Press(Button(level, "_endLevelButton"));
 
 		AssertCompleted("fight");
-		Assert.True(!Debug.Messages.Any(m => m.type == LogType.Exception), Errors());
+		AssertNoException();
 	}
 
 	[Fact]
