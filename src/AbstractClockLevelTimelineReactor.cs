@@ -57,6 +57,9 @@ public class AbstractClockLevelTimelineReactor : AbstractMonoBehaviour
 
     protected virtual void DrawGizmos(float alpha)
     {
+        if (Camera == null)
+            return;
+
         Gizmos.color = Color.black * new Color(1, 1, 1, alpha * 0.5f);
 
         Vector3 vertOffset = new Vector3(0, FrustumHeight * 0.5f, 0);

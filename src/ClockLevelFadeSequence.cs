@@ -101,6 +101,9 @@ public class ClockLevelFadeSequence : AbstractClockLevelTimelineReactor
     {
         base.DrawGizmos(alpha);
 
+        if (Camera == null)
+            return;
+
         Vector3 horOffset = new Vector3(FrustumHeight, 0, 0);
         Vector3 start = Position - horOffset * _startDistance;
         Vector3 end = Position + horOffset * _endDistance;
