@@ -148,7 +148,7 @@ public abstract class AbstractMenuPanel : ControllerInputMonoBehaviour
 		// With a LocalDeltaTime of 0.02, smooth is 0.1, so alpha closes a tenth of the remaining
 		// gap each frame and approaches its target without a fixed end time.
 		float smooth = LocalDeltaTime * 5f;
-		_canvasGroup.alpha = Mathf.LerpUnclamped(_canvasGroup.alpha, IsActivePanel ? 1f : 0f, smooth);
+		_canvasGroup.alpha = Mathf.Lerp(_canvasGroup.alpha, IsActivePanel ? 1f : 0f, smooth);
 	}
 
 	protected override void LateUpdate()

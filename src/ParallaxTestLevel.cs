@@ -28,7 +28,7 @@ public class ParallaxTestLevel : AbstractMonoBehaviour
         {
             target.y -= 1;
         }
-        velocity = Vector2.LerpUnclamped(velocity, target, LocalDeltaTime * 10);
+        velocity = Vector2.Lerp(velocity, target, LocalDeltaTime * 10);
 
         Vector3 pos = _testCamera.position + (Vector3)velocity * 0.005f;
         pos.z = -1;
