@@ -199,6 +199,11 @@ public abstract class AbstractNavButton : ControllerInputMonoBehaviour, IPointer
 	protected override void OnDestroy()
 	{
 		GameCore.OnInputTypeChanged -= InputTypeChanged;
+		if (_material != null)
+		{
+			Destroy(_material);
+			_material = null;
+		}
 	}
 
 	protected override void LateUpdate()
@@ -333,9 +338,9 @@ public abstract class AbstractNavButton : ControllerInputMonoBehaviour, IPointer
 	{
 		if (!IsBeingPressed && _currentTouch == null)
 		{
-			_currentTouch = eventData;
 			if (CanBePressed)
 			{
+				_currentTouch = eventData;
 				IsBeingPressed = true;
 				StartInputAnimationCoroutine(coroutine_Press());
 				if (this.OnDownEvent != null)

@@ -201,6 +201,7 @@ public class SystemTests : TestBase
 		});
 		Seconds(2);
 		Assert.False(next.CanBePressed);
+		Click(next); // a tap before the button shows must not leave it dead
 
 		Assert.True(Engine.RunUntil(() => next.CanBePressed, 60 * 300));
 		Click(next);
