@@ -74,6 +74,9 @@ public class Blinker : AbstractMonoBehaviour
 	/// </summary>
 	public void Blink()
 	{
+		if (IsPaused)
+			return;
+
 		if (_blinkCoroutine != null)
 		{
 			StopCoroutine(_blinkCoroutine);
