@@ -86,6 +86,11 @@ public class Boiler : AbstractMonoBehaviour
 						yield return WaitForSeconds(frameDelay);
 					}
 
+					if (_frames.Length == 0)
+					{
+						yield return WaitForSeconds(frameDelay);
+					}
+
 					break;
 
 				case Mode.Random:

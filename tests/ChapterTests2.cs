@@ -172,6 +172,7 @@ public class ChapterTests2 : TestBase
 		FadedLevelPanelMom mom = null;
 		MomTalkingMinigame game = null;
 		ContentNode end = null;
+		FadedLevelPanelWork work = null;
 		FadedLevel level = Chapter<FadedLevel>("faded", l =>
 		{
 			title = Panel<FadedLevelTitlePanel>(l, "Title");
@@ -187,7 +188,9 @@ public class ChapterTests2 : TestBase
 			Set(mom, "_importantKey", "yes");
 			Set(l, "_contentSequence", Sequence(l, title, year, mom, end = Panel<ContentNode>(l, "End")));
 			ShownButton(l, "_endButton");
+			work = Panel<FadedLevelPanelWork>(l, "Work");
 		});
+		Assert.Equal(0, Get<Boiler>(work, "_typingBoiler").transform.childCount); // the work panel's typing boiler has no frames to boil, yet the level runs on
 		Assert.True(Get<string[]>(game, "_keys").Length >= 2, "no two mom terms under " + FadedLevelPanelMom.KEY_FORMAT + ": her choices would be dealt for ever");
 
 		Press(Button(title, "_navButton"));
