@@ -443,7 +443,7 @@ public class BundleManager : MonoBehaviour
 
             if (_totalLoadProgress > 0)
             {
-                return _currentLoadProgress / _totalLoadProgress;
+                return (float)_currentLoadProgress / _totalLoadProgress;
             }
             else if (_totalLoadProgress >= 0)
             {
