@@ -101,7 +101,7 @@ public class CameraRegion
         Bounds bounds = a.Bounds;
         bounds.Encapsulate(b.Bounds);
 
-        result.Position = bounds.center;
+        result.Position = bounds.center - result.Offset;
         result.Size = bounds.size;
 
         return result;
@@ -180,12 +180,10 @@ public class CameraRegion
                 camera = cameraOverride.Camera;
             }
 
-            if (camera == null)
+            if (camera != null)
             {
-                return;
+                DrawPreviewGizmo(ALPHA_PREVIEW * alpha, new Vector2(camera.pixelWidth, camera.pixelHeight), CameraRegion.GIZMO_COLOR);
             }
-
-            DrawPreviewGizmo(ALPHA_PREVIEW * alpha, new Vector2(camera.pixelWidth, camera.pixelHeight), CameraRegion.GIZMO_COLOR);
         }
 
         DrawCameraRegionGizmo(alpha);
