@@ -307,7 +307,7 @@ public class ContentScroller : ControllerInputMonoBehaviour
             
             // Touch hint
             if (_scrollingEnabled)
-                _touchHintHelper.PlayTouchHint(() => _scrollingEnabled);
+                _touchHintHelper?.PlayTouchHint(() => _scrollingEnabled);
                 
             return;
         }

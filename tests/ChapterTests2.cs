@@ -370,15 +370,23 @@ public class ChapterTests2 : TestBase
 	{
 		InspirationLevelFlorencePanel florence = null;
 		InspirationLevelDrawingPanel drawing = null;
-		Chapter<InspirationLevel>("inspiration", l =>
+		// An early callback turns the scroller's input on once the scene is loaded, before the scroller's first frame.
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> early = (scene, mode) => Get<ContentScroller>(florence, "_scroller").SetInput(true);
+		SceneManager.sceneLoaded += early;
+		try
 		{
-			florence = Panel<InspirationLevelFlorencePanel>(l, "Florence");
-			drawing = Panel<InspirationLevelDrawingPanel>(l, "Drawing");
-			Scroller(florence, "_scroller", new Vector3(2, 0, 0));
-			Dream(drawing, "_notepadPuzzle");
-			Sequence(l, florence, drawing);
-			Set(l, "_endPanel", drawing);
-		});
+			Chapter<InspirationLevel>("inspiration", l =>
+			{
+				florence = Panel<InspirationLevelFlorencePanel>(l, "Florence");
+				drawing = Panel<InspirationLevelDrawingPanel>(l, "Drawing");
+				Scroller(florence, "_scroller", new Vector3(2, 0, 0));
+				Dream(drawing, "_notepadPuzzle");
+				Sequence(l, florence, drawing);
+				Set(l, "_endPanel", drawing);
+			});
+		}
+		finally { SceneManager.sceneLoaded -= early; }
+		AssertNoException();
 
 		ScrollToEnd(Get<ContentScroller>(florence, "_scroller"));
 		Solve(Get<AbstractPuzzle>(Get<Component>(florence, "_paper"), "_puzzle"));
