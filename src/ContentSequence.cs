@@ -102,7 +102,7 @@ public class ContentSequence : AbstractMonoBehaviour
     {
         get
         {
-            if (IsFirst)
+            if (PreviousNodeProperties == null)
                 return false;
             return CurrentNodeProperties.CanGoBack;
         }
@@ -287,12 +287,12 @@ public class ContentSequence : AbstractMonoBehaviour
         
         foreach (var node in _nodes)
         {
-            if (node.ToNext.Custom.ID.GetHashCode() == id.GetHashCode())
+            if (node.ToNext.Custom.ID == id)
             {
                 node.ToNext.Custom.SetOverride(transitionCoroutine);
                 success = true;
             }
-            if (node.ToPrevious.Custom.ID.GetHashCode() == id.GetHashCode())
+            if (node.ToPrevious.Custom.ID == id)
             {
                 node.ToPrevious.Custom.SetOverride(transitionCoroutine);
                 success = true;
@@ -309,12 +309,12 @@ public class ContentSequence : AbstractMonoBehaviour
         
         foreach (var node in _nodes)
         {
-            if (node.ToNext.Custom.ID.GetHashCode() == id.GetHashCode())
+            if (node.ToNext.Custom.ID == id)
             {
                 node.ToNext.Custom.SetOverride(transitionObject);
                 success = true;
             }
-            if (node.ToPrevious.Custom.ID.GetHashCode() == id.GetHashCode())
+            if (node.ToPrevious.Custom.ID == id)
             {
                 node.ToPrevious.Custom.SetOverride(transitionObject);
                 success = true;
