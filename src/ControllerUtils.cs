@@ -124,6 +124,7 @@ public class ControllerUtils
     public static void SetPlayer(Player player)
     {
         Instance._player = player;
+        Instance._axis = null;
         if (player != null)
         {
             Instance._axis = new ControllerAxisWrapper(player, false, true);
