@@ -122,6 +122,7 @@ public class CreditsScene : AbstractMonoBehaviour
 		// Update offset responsively.
 		_creditsOffset = _canvasRect.rect.height - 100;
 		_credits.rectTransform.anchoredPosition = new Vector2(0, -_creditsOffset);
+		_scrollViewContentRect.SetHeight(_credits.rectTransform.GetHeight() + BOTTOM_SPACE + _creditsOffset);
 	}
 
 	private void UpdatePosition(float positionChange, float speed)
