@@ -328,7 +328,7 @@ public class CursorManager : ControllerInputMonoBehaviour
             _specialCaseDragTarget = null;
         }
 
-        MouseDragBegan(TouchInputManager.Instance.GetTouch(0));
+        MouseDragEnd(TouchInputManager.Instance.GetTouch(0));
     }
 
     private void MouseDragBegan(TouchInfo touch)
@@ -646,13 +646,19 @@ public class CursorManager : ControllerInputMonoBehaviour
             return;
         }
 
-        _hoveredItem = _raycastResults[0].gameObject.GetComponent<IPointerEnterHandler>();
-        _hoveredItemsExitObject = _raycastResults[0].gameObject;
-        _hoveredItemsExit = _raycastResults[0].gameObject.GetComponent<IPointerExitHandler>();
+        var hitObject = _raycastResults[0].gameObject;
+        var hoverChanged = hitObject != _hoveredItemsExitObject;
+        if (hoverChanged && _hoveredItemsExit != null && _hoveredItemsExitObject != null)
+            _hoveredItemsExit.OnPointerExit(_pointerEvent);
+
+        _hoveredItem = hitObject.GetComponent<IPointerEnterHandler>();
+        _hoveredItemsExitObject = hitObject;
+        _hoveredItemsExit = hitObject.GetComponent<IPointerExitHandler>();
 
         if (_hoveredItem != null)
         {
-            _hoveredItem.OnPointerEnter(_pointerEvent);
+            if (hoverChanged)
+                _hoveredItem.OnPointerEnter(_pointerEvent);
             _cursor.SetState(CursorSprite.CursorState.Point);
         }
         else
