@@ -70,6 +70,8 @@ public class CursorSprite : MonoBehaviour
     void OnDestroy()
     {
         GameCore.OnInputTypeChanged -= InputTypeChanged;
+        if (_material != null)
+            Destroy(_material);
     }
 
     void InputTypeChanged(GameCore.InputType input)
