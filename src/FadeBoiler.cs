@@ -75,6 +75,10 @@ public class FadeBoiler : AbstractMonoBehaviour
 					    yield return this.WaitForSeconds(this.delayTime);
 				    }
 
+				    // Wait a frame when there is nothing to play
+				    if (_frames.Length == 0)
+					    yield return null;
+
 				    break;
 			    
 			    // Random
@@ -114,6 +118,13 @@ public class FadeBoiler : AbstractMonoBehaviour
 	// Fades between two frames
 	private IEnumerator coroutine_FadeFrames(SpriteRenderer outFrame, SpriteRenderer inFrame, float time)
 	{
+		// A lone frame that is already shown has nothing to fade to
+		if (outFrame == inFrame && inFrame.enabled)
+		{
+			yield return null;
+			yield break;
+		}
+
 		// Render the frames immediately
 		outFrame.sortingOrder = this.backSortingLayer;
 		inFrame.sortingOrder = this.frontSortingLayer;
@@ -140,7 +151,8 @@ public class FadeBoiler : AbstractMonoBehaviour
 		inFrame.color = inFrame.color.ToOpaque();
 		
 		// Hide the frame that faded out
-		outFrame.enabled = false;
+		if (outFrame != inFrame)
+			outFrame.enabled = false;
 	}
 	
 	
