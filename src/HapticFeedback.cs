@@ -10,7 +10,6 @@ public static class HapticFeedback
     /// <summary>Stops any ongoing/looping vibration</summary>
     public static void Halt()
     {
-        if (!SettingsData.Data.VibrationEnabled) return;
         ControllerUtils.StopRumble();
     }
 
