@@ -29,7 +29,7 @@ public class LevelUIButton : AbstractMonoBehaviour, IPointerEnterHandler, IPoint
 
 	public bool Disabled { get; set; }
 
-	public float AlphaDisabled { get { return 1000000f; } }
+	public float AlphaDisabled { get { return _alphaNormal * 0.5f; } }
 
 	public float AlphaHovering
 	{
