@@ -32,6 +32,7 @@ namespace Levels.Adulthood3
         private CanvasGroup _canvasGroup;
         private Icon _currentIcon;
         private bool _pressed;
+        private Coroutine _moveCoroutine;
 
 
         public static float GetConvertedY(int y)
@@ -87,13 +88,19 @@ namespace Levels.Adulthood3
             X = x;
             Y = y;
 
+            if (_moveCoroutine != null)
+            {
+                StopCoroutine(_moveCoroutine);
+                _moveCoroutine = null;
+            }
+
             if (instant)
             {
                 SetY(GetConvertedY(y));
             }
             else
             {
-                StartCoroutine(coroutine_MoveToPosition());
+                _moveCoroutine = StartCoroutine(coroutine_MoveToPosition());
             }
         }
 
