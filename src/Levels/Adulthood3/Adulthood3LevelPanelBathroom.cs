@@ -20,6 +20,7 @@ namespace Levels.Adulthood3
 
         private int _totalBrushes;
         private float _currentX;
+        private bool _isCompleting;
 
         protected float _animationTime;
 
@@ -69,8 +70,9 @@ namespace Levels.Adulthood3
             }
 
             // Assume the user completes the game when they have pressed the minimum required brush count.
-            if (_totalBrushes >= _requiredBrushes)
+            if (_totalBrushes >= _requiredBrushes && !_isCompleting)
             {
+                _isCompleting = true;
                 StartCoroutine(coroutine_Complete());
             }
         }
