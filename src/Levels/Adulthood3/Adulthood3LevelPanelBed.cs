@@ -66,7 +66,7 @@ namespace Levels.Adulthood3 {
                     c.gameObject.SetActive(false);
                 }
 
-                _shadows[(int)Mathf.Repeat(currentShadow, _shadows.Length - 1)].gameObject.SetActive(true);
+                _shadows[(int)Mathf.Repeat(currentShadow, _shadows.Length)].gameObject.SetActive(true);
                 currentShadow++;
             }
         }
