@@ -167,6 +167,7 @@ public class ChapterTests3 : TestBase
 			Set(l, "_introScroller", Scroller(l, intro, Child<CameraRegionComponent>(one, "Region")));
 			Set(Get<ContentScroller>(l, "_introScroller"), "_enabledOnStart", true);
 			ArgumentLevelPanelPhaseTwo two = Child<ArgumentLevelPanelPhaseTwo>(l, "PhaseTwo", 1.5f);
+			Set(two, "_timeout", 1000f);
 			foreach (Component phase in new Component[] { one, two })
 			{
 				ArgumentLevelBubblePool pool = Child<ArgumentLevelBubblePool>(phase, "Bubbles");
@@ -207,7 +208,8 @@ public class ChapterTests3 : TestBase
 		ArgumentLevelPanelPhaseTwo two = Get<ArgumentLevelPanelPhaseTwo>(level, "_phaseTwo");
 		Assert.True(Engine.RunUntil(() => Get<JigsawPuzzle>(two, "_activeHerPuzzle") != null, 1200), "phase two never started; errors: " + Errors());
 		Solve(Get<JigsawPuzzle>(two, "_activeHerPuzzle"), () => true);
-		Started(flip.ContentNode);
+		// The race is won (his bubble lands first) and the tram shows then, not on the panel's long timeout.
+		Assert.True(Engine.RunUntil(() => flip.ContentNode.CurrentState != ContentNode.State.Waiting, 180), "phase two did not end on the win; errors: " + Errors());
 		Seconds(2);
 		Scroll(false);
 		Seconds(2.5f);

@@ -117,7 +117,7 @@ namespace Levels.Argument
 
         private void OnPanelComplete()
         {
-            Player player = _currentScore > 0 ? Player.Florence : Player.Krish;
+            Player player = _targetScore > 0 ? Player.Florence : Player.Krish;
             OnPanelCompleteEvent?.Invoke(player);
             _isComplete = true;
 
@@ -278,7 +278,7 @@ namespace Levels.Argument
             }
 
             IncrementScore(Player.Krish);
-            if(Mathf.Abs(_currentScore) >= 1f)
+            if(Mathf.Abs(_targetScore) >= 1f)
             {
                 OnPanelComplete();
                 if(_activeHerPuzzle != null)
@@ -336,7 +336,7 @@ namespace Levels.Argument
 
             IncrementScore(Player.Florence);
             
-            if(Mathf.Abs(_currentScore) >= 1f)
+            if(Mathf.Abs(_targetScore) >= 1f)
             {
                 OnPanelComplete();
                 _bubblePool.HideHisSmallBubble();

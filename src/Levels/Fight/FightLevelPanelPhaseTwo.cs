@@ -132,7 +132,7 @@ namespace Levels.Fight
         {
             CursorManager.Instance.DisableControllerCursor();
 
-            Player winner = _currentScore > 0 ? Player.Florence : Player.Krish;
+            Player winner = _targetScore > 0 ? Player.Florence : Player.Krish;
 
             if (OnPanelCompleteEvent != null)
                 OnPanelCompleteEvent(winner);
@@ -276,7 +276,7 @@ namespace Levels.Fight
 
             IncrementScore(Player.Krish);
 
-            if (Mathf.Abs(_currentScore) >= 1)
+            if (Mathf.Abs(_targetScore) >= 1)
             {
                 OnPanelComplete();
 
@@ -320,7 +320,7 @@ namespace Levels.Fight
 
             IncrementScore(Player.Florence);
 
-            if (Mathf.Abs(_currentScore) >= 1)
+            if (Mathf.Abs(_targetScore) >= 1)
             {
                 OnPanelComplete();
                 _bubblePool.HideHisSmallBubble();
