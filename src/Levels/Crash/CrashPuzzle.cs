@@ -105,7 +105,7 @@ namespace Levels.Crash
 
 		private void Show()
 		{
-			_renderer.transform.TweenLocalPosition(_rendererInitialPosition, _rendererInitialPosition, 1f, Easing.Type.QuadOut);
+			_renderer.transform.TweenLocalPosition(_rendererInitialPosition + Vector3.forward * _zoom, _rendererInitialPosition, 1f, Easing.Type.QuadOut);
 		}
 
 		private void HideImmediately()
