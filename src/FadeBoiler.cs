@@ -44,6 +44,15 @@ public class FadeBoiler : AbstractMonoBehaviour
 	}
 	
 	
+	// Called when the script object is disabled
+	protected override void OnDisable()
+	{
+		base.OnDisable();
+		
+		this.StopAllCoroutines();
+	}
+	
+	
 	// Boils between frames depending on the mode the boiler is in
 	private IEnumerator coroutine_Boil()
 	{

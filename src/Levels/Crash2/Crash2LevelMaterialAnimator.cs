@@ -13,16 +13,23 @@ namespace Levels.Crash2
 		private int _currentFrame = 0;
 		private float _frametime = 0f;
 		private Material _material = null;
+		private Coroutine _animateCoroutine = null;
 
 		protected override void OnEnable()
 		{
 			base.OnEnable();
 
+			if (_animateCoroutine != null)
+			{
+				StopCoroutine(_animateCoroutine);
+				_animateCoroutine = null;
+			}
+
 			if (_framesPerSecond > 0f)
 			{
 				_frametime = 1f / _framesPerSecond;
 				_material = _renderer.materials[_materialSlot];
-				StartCoroutine(coroutine_Animate());
+				_animateCoroutine = StartCoroutine(coroutine_Animate());
 			}
 		}
 
