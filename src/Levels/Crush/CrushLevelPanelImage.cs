@@ -29,7 +29,7 @@ namespace Levels.Crush
                 return;
             }
 
-            float ratio = _rectTransform.GetWidth() / _rectTransform.GetHeight();
+            float ratio = (_rectTransform.GetWidth() / _rectTransform.GetHeight()) / ((float)_rawImage.texture.width / _rawImage.texture.height);
             Rect uvRect = new Rect((1f - ratio) * 0.5f, 0f, ratio, 1f);
             _rawImage.uvRect = uvRect;
         }
