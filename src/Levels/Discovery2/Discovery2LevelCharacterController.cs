@@ -41,6 +41,7 @@ namespace Levels.Discovery2
         private Discovery2LevelTimelineController _timeline;
         private float _bounceOffset;
         private bool _hasRemovedHeadphones;
+        private bool _isRemovingHeadphones;
         private float _flyingOffset;
         private State _currentState = State.Walking;
         private SpriteRenderer[] _shadowSprites;
@@ -104,8 +105,9 @@ namespace Levels.Discovery2
             _animator.SetBool(ANIMATOR_BOOL_HOVERING, _timeline.Progress > _timeline.HoveringLocation);
             _animator.SetBool(ANIMATOR_BOOL_FLYING, _timeline.Progress > _timeline.FlyingLocation);
 
-            if (!_hasRemovedHeadphones && _timeline.CurrentState == Discovery2LevelTimelineController.LevelState.Notes)
+            if (!_hasRemovedHeadphones && !_isRemovingHeadphones && _timeline.CurrentState == Discovery2LevelTimelineController.LevelState.Notes)
             {
+                _isRemovingHeadphones = true;
                 this.RunDelayed(() => _hasRemovedHeadphones = true, 1.0f);
                 _animator.SetTrigger(ANIMATOR_TRIGGER_REMOVE_HEADPHONES);
                 _movementTransform.SetParent(null, true); // unparent character from animator bounce so we have fine control over walking/flying
