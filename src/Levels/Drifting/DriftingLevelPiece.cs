@@ -63,8 +63,10 @@ namespace Levels.Drifting {
             if (_level.IsComplete)
                 return;
             
-            if(Time.time > _draftStartTime + _level._driftMaxTime)
+            if(Time.time > _draftStartTime + _level._driftMaxTime) {
                 StopDrifting();
+                return;
+            }
             
             _driftInfluence = Mathf.Lerp(_driftInfluence, 1, LocalDeltaTime * (GameCore.UsingController ? _level._driftAccelerationController :_level._driftAcceleration));
             var pos = _piece.LocalPosition + (Vector2)(transform.localPosition.normalized * LocalDeltaTime * _level._driftMaxSpeed * _driftInfluence);
