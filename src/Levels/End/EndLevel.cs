@@ -97,7 +97,7 @@ namespace Levels.End {
             _nodePolaroids.OnCompleteEvent += OnPolaroidsNodeComplete;
 
             _puzzleMakeArt.OnPuzzleCompleteEvent += OnMakeArtPuzzleComplete;
-            _puzzlePolaroids.OnPanelComplete += OnPolaroidsNodeComplete;
+            _puzzlePolaroids.OnPanelComplete += OnPolaroidPuzzlesComplete;
             _puzzleClearDesk.OnPolaroidTouchedEvent += OnPolaridTouched;
             _puzzleArtShow.OnPanelComplete += OnArtShowComplete;
 
@@ -186,6 +186,7 @@ namespace Levels.End {
         }
 
         private void OnCameraFrameCaptured(RenderTexture texture) {
+            LevelCameraSnapshotRenderer.Instance.OnFrameCapturedEvent -= OnCameraFrameCaptured;
             _crossfadeTexture = texture;
         }
 
@@ -302,11 +303,13 @@ namespace Levels.End {
             float startTime = Time.time;
             float endTime = startTime + time;
             while (Time.time < endTime) {
-                float t = Mathf.InverseLerp(startTime, endTime, Time.time);
+                float t = Easing.Ease(ease, 0.0f, 1.0f, Mathf.InverseLerp(startTime, endTime, Time.time));
                 LevelCamera.Instance.Camera.transform.SetLocalPosition(z: Mathf.LerpUnclamped(from.GetPerspectiveDistance(LevelCamera.Instance.Camera),
                                                                                               to.GetPerspectiveDistance(LevelCamera.Instance.Camera), t));
                 yield return null;
             }
+
+            LevelCamera.Instance.Camera.transform.SetLocalPosition(z: to.GetPerspectiveDistance(LevelCamera.Instance.Camera));
         }       
     }
 }
