@@ -24,6 +24,7 @@ namespace Levels.End
 		
 		private float _targetPosition;
 		private bool _enabled;
+		private bool _photoTaken;
 
 		public System.Action OnPanelComplete;
 		
@@ -73,6 +74,8 @@ namespace Levels.End
 
 		private void OnPhotoButtonClick()
 		{
+			if (_photoTaken) return;
+			_photoTaken = true;
 			StartCoroutine(coroutine_CameraFlash());
 			_sfxCamera.Play();
 		}
