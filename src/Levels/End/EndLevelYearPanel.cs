@@ -25,9 +25,16 @@ namespace Levels.End
 
 		private void OnTouchEnd(TouchInfo touch)
 		{
+			if (this == null)
+			{
+				TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+				return;
+			}
+			
 			if (!_isComplete)
 			{
 				_isComplete = true;
+				TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
 				
 				if (OnCompleteEvent != null) OnCompleteEvent();
 			}
