@@ -30,6 +30,8 @@ namespace Levels.Faded
 
         private float _totalDelta;
 
+        private bool _isCompleting;
+
         private float _currentX;
 
         protected float _animationTime;
@@ -76,8 +78,9 @@ namespace Levels.Faded
             }
 
             // Check for complete condition
-            if (_totalDelta >= _requiredDeltas)
+            if (_totalDelta >= _requiredDeltas && !_isCompleting)
             {
+                _isCompleting = true;
                 StartCoroutine(coroutine_Complete());
             }
         }
