@@ -144,7 +144,7 @@ namespace Levels.Fight
         {
             var size = _initialCameraRegionHeight * height;
             _cameraRegion.region.Size = new Vector2(_cameraRegion.region.Size.x, size);
-            _cameraRegion.region.Offset = new Vector2(_cameraRegion.region.Offset.x, _initialCameraRegionOffset + ((1f - size) / 2f));
+            _cameraRegion.region.Offset = new Vector2(_cameraRegion.region.Offset.x, _initialCameraRegionOffset + ((_initialCameraRegionHeight - size) / 2f));
             _cameraRegion.region.Recalculate();
         }
 

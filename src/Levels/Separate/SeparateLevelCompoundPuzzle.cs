@@ -107,7 +107,7 @@ namespace Levels.Separate
     {
       float newHeight = _initialCameraRegionHeight * height;
       _cameraRegion.region.Size = new Vector2(_cameraRegion.region.Size.x, newHeight);
-      _cameraRegion.region.Offset = new Vector2(_cameraRegion.region.Offset.x, _initialCameraRegionOffset + (1 - newHeight) / 2);
+      _cameraRegion.region.Offset = new Vector2(_cameraRegion.region.Offset.x, _initialCameraRegionOffset + (_initialCameraRegionHeight - newHeight) / 2);
       _cameraRegion.region.Recalculate();
     }
 
