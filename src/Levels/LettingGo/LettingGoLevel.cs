@@ -94,6 +94,9 @@ public class LettingGoLevel : AbstractLevel
     #endregion
 
     private IEnumerator _walkCoroutine;
+    private IEnumerator _waitCoroutine;
+
+    private bool _stickHeld;
 
     protected override void Awake()
     {
@@ -205,9 +208,10 @@ public class LettingGoLevel : AbstractLevel
         _floAnimator.SetBool("walking", _floWalking);
         _footprints.IsMoving = _floWalking;
 
+        var stickHeld = Mathf.Abs(ControllerUtils.RawLeftAxis.x) > 0.1f ||
+            Mathf.Abs(ControllerUtils.RawLeftAxis.y) > 0.1f;
         if((ControllerUtils.AnyButtonDown && !ControllerUtils.MenuDown) ||
-            Mathf.Abs(ControllerUtils.RawLeftAxis.x) > 0.1f ||
-            Mathf.Abs(ControllerUtils.RawLeftAxis.y) > 0.1f)
+            (stickHeld && !_stickHeld))
         {
             OnTouchBegin(null);
         }
@@ -215,6 +219,7 @@ public class LettingGoLevel : AbstractLevel
         {
             OnTouchEnd(null);
         }
+        _stickHeld = stickHeld;
     }
 
     private void OnTouchBegin(TouchInfo touch)
@@ -241,7 +246,12 @@ public class LettingGoLevel : AbstractLevel
     private void StartWait()
     {
         StopWalk();
-        StartCoroutine(coroutine_Wait());
+        if(_waitCoroutine != null)
+        {
+            StopCoroutine(_waitCoroutine);
+        }
+        _waitCoroutine = coroutine_Wait();
+        StartCoroutine(_waitCoroutine);
     }
 
     private void StopWalk()
