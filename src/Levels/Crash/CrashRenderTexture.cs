@@ -26,6 +26,16 @@ namespace Levels.Crash
 			_camera.targetTexture = renderTexture;
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			renderTexture.Release();
+			Destroy(renderTexture);
+			savedFrame.Release();
+			Destroy(savedFrame);
+		}
+
 		public void SaveCurrentFrame()
 		{
 			_saving = true;

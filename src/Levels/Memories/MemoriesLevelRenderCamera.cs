@@ -48,10 +48,26 @@ namespace Levels.Memories
             RenderTexture previous = RenderTexture.active;
             RenderTexture.active = _renderedFrame;
 
+            if (_butterflyTexture != null)
+            {
+                Destroy(_butterflyTexture);
+            }
+
             _butterflyTexture = new Texture2D(WIDTH, HEIGHT);
             _butterflyTexture.ReadPixels(new Rect(0, 0, WIDTH, HEIGHT), 0, 0);
 
             RenderTexture.active = previous;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (_renderedFrame != null)
+            {
+                _renderedFrame.Release();
+                Destroy(_renderedFrame);
+            }
         }
 
         virtual protected void OnPostRender()
