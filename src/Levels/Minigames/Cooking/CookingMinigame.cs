@@ -66,7 +66,7 @@ namespace Levels.Minigames.Cooking
 
 			if (GetLocalTouchPosition(eventData?.position ?? GetControllerTouchPosition(), out _position))
 			{
-				_touchOffset = _position;
+				_touchOffset = _position - PAN_TOUCH_OFFSET;
 				_position = PAN_TOUCH_OFFSET;
 			}
 		}
