@@ -108,7 +108,7 @@ public class MinigameTests : TestBase
 	}
 
 	[Fact]
-	public void G5_DialledDigitsShowUpToTenAndCallingCompletes()
+	public void G5_DialledDigitsShowUpToTenAndCallingTheNumberCompletes()
 	{
 		DialingMinigameButton[] keys = null;
 		UISimpleButton delete = null, call = null;
@@ -130,10 +130,13 @@ public class MinigameTests : TestBase
 		Click(delete);
 		Assert.Equal("040000000", text.text);
 		Click(call);
+		Assert.Equal(0, completed);
+		Click(keys[0]);
+		Click(call);
 		Click(call);
 		Click(keys[1]);
 		Assert.Equal(1, completed);
-		Assert.Equal("040000000", text.text);
+		Assert.Equal("0400000000", text.text);
 	}
 
 	[Fact]

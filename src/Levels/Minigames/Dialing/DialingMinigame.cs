@@ -41,6 +41,9 @@ namespace Levels.Minigames.Dialing
 			if (_isComplete)
 				return;
 
+			if (!_isValid)
+				return;
+
 			if (OnMinigameComplete != null)
 				OnMinigameComplete();
 
