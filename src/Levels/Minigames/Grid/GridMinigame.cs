@@ -235,7 +235,7 @@ namespace Levels.Minigames.Grid
         public Vector2 GetCellPosition(int index)
         {
             Vector2 result = MathUtils.IndexTo2D(index, _cellCount.x);
-            return result;
+            return GetCellPosition((int)result.x, (int)result.y);
         }
 
         public Vector2 GetCellPosition(int x, int y)
