@@ -219,7 +219,6 @@ namespace Levels.Minigames.Grid
 					{
 						result = grid;
 						priority = grid.GridPriority;
-						break;
 					}
 				}
 			}
