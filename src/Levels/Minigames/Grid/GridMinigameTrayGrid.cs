@@ -117,7 +117,7 @@ namespace Levels.Minigames.Grid
 				_items.Insert(Mathf.Clamp(i, 0, ItemCount), item);
 
 				// Also setup the item positions at the correct order
-				var endY = GetItemPosition(_items.Count);
+				var endY = GetItemPosition(i);
 				item.transform.position = endY;
 				item.SetPlacedPropertiesInstantly(endY, 1);
 			}
