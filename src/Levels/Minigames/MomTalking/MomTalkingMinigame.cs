@@ -222,6 +222,7 @@ namespace Levels.Minigames.MomTalking {
       if (_shouldOverrideBoth) {
         int index = Array.IndexOf(_keys, _overrideKeyBoth);
         if (index >= 0) key2 = index;
+        _shouldOverrideBoth = false;
       } else
         while (key1 == key2) key2 = Random.Range(0, _keys.Length);
 
