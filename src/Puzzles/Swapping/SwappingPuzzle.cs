@@ -185,6 +185,13 @@ namespace Puzzles.Swapping
 			TouchInputManager.Instance.OnDragBeginEvent += OnDragBegin;
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			Destroy(_material);
+		}
+
 		private void OnDragBegin(TouchInfo touch)
 		{
 			// If the touch isn't targeting one of the selected pieces, clear the selection

@@ -82,6 +82,7 @@ namespace Levels.Minigames.Painting
 			base.OnDestroy();
 
 			_renderTexture.Release();
+			Destroy(_brushMaterial);
 		}
 
 		protected override void Update()
