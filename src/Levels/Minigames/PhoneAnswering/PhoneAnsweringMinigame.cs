@@ -140,7 +140,7 @@ namespace Levels.Minigames.PhoneAnswering
 			_fader.alpha = MathUtils.FrameLerp(_fader.alpha, 0.2f, _state == State.Off);
 			_fader.blocksRaycasts = (_fader.alpha > 0.1f);
 
-			_answeredTimeText.text = "00:" + Mathf.Repeat(Time.time - _callTime, 59.0f).ToString("00");
+			_answeredTimeText.text = "00:" + Mathf.Floor(Mathf.Repeat(Time.time - _callTime, 60.0f)).ToString("00");
 		}
 
 		protected override void LateUpdate()
@@ -312,7 +312,8 @@ namespace Levels.Minigames.PhoneAnswering
 			_state = State.Off;
 			yield return WaitForSeconds(Random.Range(1.0f, 2.0f));
 			_state = State.Ringing;
-			_endButton.ControllerInputEnabled = _answerButton.ControllerInputEnabled = true;
+			_answerButton.ControllerInputEnabled = _answerSelected;
+			_endButton.ControllerInputEnabled = !_answerSelected;
 			ControllerInputEnabled = true;
 
 			if (GameCore.UsingController)
