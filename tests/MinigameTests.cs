@@ -567,13 +567,14 @@ public class MinigameTests : TestBase
 			BoxCollider2D box = s.gameObject.AddComponent<BoxCollider2D>();
 			(box.offset, box.size) = (new Vector2(0.5f, 0), new Vector2(1.2f, 0.6f));
 		});
-		ShelfMinigameItem item = Make<ShelfMinigameItem>(i =>
+		ShelfMinigameItem Item() => Make<ShelfMinigameItem>(i =>
 		{
 			i.transform.position = new Vector3(-1, 1, 0);
 			i.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
 			i.gameObject.AddComponent<Touchable>();
 			Set(i, "_width", 0.2f);
 		});
+		ShelfMinigameItem item = Item();
 		Frames(1);
 
 		Drag(ToScreen(item.transform.position), ToScreen(new Vector3(0.5f, -0.9f, 0)));
@@ -581,5 +582,13 @@ public class MinigameTests : TestBase
 		Assert.Same(shelf, item.Shelf);
 		Assert.Equal(1, shelf.ItemCount);
 		Assert.True(Vector2.Distance(new Vector2(0.5f, -1f), item.transform.position) < 0.01f);
+
+		// an item enabled after the shelf started can be shelved too
+		ShelfMinigameItem later = Item();
+		Frames(1);
+		Drag(ToScreen(later.transform.position), ToScreen(new Vector3(0.2f, -0.9f, 0)));
+		Seconds(1);
+		Assert.Same(shelf, later.Shelf);
+		Assert.Equal(2, shelf.ItemCount);
 	}
 }

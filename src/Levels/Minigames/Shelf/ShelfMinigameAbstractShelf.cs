@@ -10,6 +10,7 @@ namespace Levels.Minigames.Shelf
 
 		private List<ShelfMinigameItem> _previewedItems;
 		private List<ShelfMinigameItem> _shelvedItems;
+		private readonly List<ShelfMinigameItem> _subscribedItems = new List<ShelfMinigameItem>();
 
 		public static void RegisterItem(ShelfMinigameItem item)
 		{
@@ -56,28 +57,38 @@ namespace Levels.Minigames.Shelf
 		protected override void Start()
 		{
 			base.Start();
+			SubscribeSceneItems();
+		}
+
+		private void SubscribeSceneItems()
+		{
 			foreach (var item in SceneItems)
 			{
+				if (_subscribedItems.Contains(item)) continue;
 				item.OnMoveBeginEvent += OnSceneItemMoveBegin;
 				item.OnMoveEvent += OnSceneItemMoved;
 				item.OnMoveEndEvent += OnSceneItemMoveEnd;
+				_subscribedItems.Add(item);
 			}
 		}
 
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
-			foreach (var item in SceneItems)
+			foreach (var item in _subscribedItems)
 			{
+				if (ReferenceEquals(item, null)) continue;
 				item.OnMoveBeginEvent -= OnSceneItemMoveBegin;
 				item.OnMoveEvent -= OnSceneItemMoved;
 				item.OnMoveEndEvent -= OnSceneItemMoveEnd;
 			}
+			_subscribedItems.Clear();
 		}
 
 		protected override void Update()
 		{
 			base.Update();
+			SubscribeSceneItems();
 			foreach (var item in SceneItems)
 			{
 				if (_shelvedItems.Contains(item) && item.Shelf != this)
