@@ -145,7 +145,7 @@ namespace Levels.Minigames.Social {
 			}
 			newPos.x = endX;
 			cardTransform.anchoredPosition = newPos;
-			if(!_complete) {
+			if(!_complete && _started) {
 				SetInteractive(true);
 			}
 			if(!isNew) {
