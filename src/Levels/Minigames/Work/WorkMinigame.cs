@@ -156,7 +156,7 @@ namespace Levels.Minigames.Work
 			float[] values = new float[maxValue];
 			for (int i = 0; i < maxValue; i++)
 			{
-				int randomVariantSetup = UnityEngine.Random.Range(1, 3);
+				int randomVariantSetup = UnityEngine.Random.Range(1, 4);
 				if (i == 0) { randomVariantSetup = 1; }
 				if (i == 1) { randomVariantSetup = 2; }
 				if (i == 2) { randomVariantSetup = 3; }
