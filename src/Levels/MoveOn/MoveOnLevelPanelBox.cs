@@ -38,6 +38,8 @@ namespace Levels.MoveOn
         [SerializeField]
         private StudioEventEmitter _bgm;
 
+        private bool _polaroidPlaced;
+
         protected override void Start()
         {
             base.Start();
@@ -68,8 +70,9 @@ namespace Levels.MoveOn
 
         private void CheckComplete()
         {
-            if (_shelfBottom.ItemCount > 0)
+            if (!_polaroidPlaced && _shelfBottom.ItemCount > 0)
             {
+                _polaroidPlaced = true;
                 OnPolaroidPlaced();
             }
         }
