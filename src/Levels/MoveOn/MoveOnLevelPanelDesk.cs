@@ -198,6 +198,7 @@ namespace Levels.MoveOn
         private void OnTouchEnd(TouchInfo touchInfo)
         {
             _waitingForFinalInput = false;
+            TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
             CompleteContentNode();
         }
 
