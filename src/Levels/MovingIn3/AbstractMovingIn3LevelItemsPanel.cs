@@ -180,7 +180,7 @@ namespace Levels.MovingIn3
 										grids[g].AddItem(item, new Int2(x, y));
 										items.Remove(item);
 
-										if(isKrish)
+										if(!isKrish)
 										{
 											krishItemCount++;
 										}
@@ -192,7 +192,7 @@ namespace Levels.MovingIn3
 								}
 							}
 
-							if(krishItemCount >= 3) isKrish = !isKrish;
+							if(krishItemCount >= 3) isKrish = false;
 						}
 					}
 				}
