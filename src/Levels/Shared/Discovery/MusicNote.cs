@@ -101,7 +101,7 @@ namespace Levels.Shared.Discovery {
 
             Vector2 boundsForce = Vector2.zero;
 
-            Vector3 cameraPos = transform.position;
+            Vector3 cameraPos = _cachedPosition;
 
             float rightX = cameraPos.x + _boundsSize.x * 0.5f;
             float leftX = cameraPos.x - _boundsSize.x * 0.5f;
