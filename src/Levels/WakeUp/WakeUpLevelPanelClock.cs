@@ -234,7 +234,7 @@ namespace Levels.WakeUp
           animator.SetInteger(ANIMATOR_PROPERTY, animationIndex);
         }
         animationIndex = (animationIndex + 1) % 2;
-        yield return new WaitForSeconds(UnityEngine.Random.Range(PERIOD_MIN, PERIOD_MAX));
+        yield return new WaitForSeconds(UnityEngine.Random.Range((float)PERIOD_MIN, (float)PERIOD_MAX));
       }
     }
   }
