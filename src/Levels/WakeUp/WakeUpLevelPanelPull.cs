@@ -9,6 +9,8 @@ namespace Levels.WakeUp
     [SerializeField]
     private TouchHint _touchHint;
 
+    private bool _minigameComplete;
+
     protected override void Start()
     {
       base.Start();
@@ -18,12 +20,19 @@ namespace Levels.WakeUp
     protected override void OnPanelStart()
     {
       base.OnPanelStart();
-      TimeDelayedCallback(3f, _touchHint.Play);
+      TimeDelayedCallback(3f, PlayTouchHint);
       CursorManager.Instance.EnableControllerFreeCursor(CursorConfig.Cursors.WakeUp_FlorenceHandMonoChrome, null);
+    }
+
+    private void PlayTouchHint()
+    {
+      if (!_minigameComplete)
+        _touchHint.Play();
     }
 
     private void OnMinigameComplete()
     {
+      _minigameComplete = true;
       CursorManager.Instance.DisableControllerCursor();
       CompleteContentNode();
       _touchHint.Stop();
