@@ -87,6 +87,8 @@ namespace Levels.WakeUp
 
       _renderTextureBackground.Release();
       _renderTextureForeground.Release();
+      Destroy(_renderTextureBackground);
+      Destroy(_renderTextureForeground);
     }
 
     protected override void OnPuzzleStart(AbstractPuzzle puzzle)

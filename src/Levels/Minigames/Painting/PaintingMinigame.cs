@@ -82,6 +82,7 @@ namespace Levels.Minigames.Painting
 			base.OnDestroy();
 
 			_renderTexture.Release();
+			Destroy(_renderTexture);
 			Destroy(_brushMaterial);
 		}
 
@@ -101,6 +102,7 @@ namespace Levels.Minigames.Painting
 			if (_renderTexture != null)
 			{
 				_renderTexture.Release();
+				Destroy(_renderTexture);
 				_renderTexture = null;
 			}
 
