@@ -34,7 +34,8 @@ namespace Levels.Years
       // Reset all opacities
       for (int i = 0; i < _sprites.Length; ++i)
       {
-        SetAlpha(_sprites[i], 0f);
+        if (_sprites[i] != null)
+          SetAlpha(_sprites[i], 0f);
       }
 
       for (int i = 0; i < _sprites.Length; ++i)
