@@ -40,7 +40,8 @@ namespace Levels.Years
       // Reset all opacities
       for (int i = 0; i < _sprites.Length; ++i)
       {
-        _sprites[i].Alpha = 0f;
+        if (_sprites[i] != null)
+          _sprites[i].Alpha = 0f;
       }
 
       for (int i = 0; i < _sprites.Length; ++i)
