@@ -96,7 +96,13 @@ public class LineBorder : AbstractMonoBehaviour
 
         // A private copy of the material keeps colour changes from affecting other objects that
         // share the original.
-        _renderer.material = new Material(_renderer.material); // Make a local copy of these. 
+        _renderer.sharedMaterial = new Material(_renderer.sharedMaterial); // Make a local copy of these. 
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        Destroy(_renderer.sharedMaterial);
     }
 
     protected override void Start()
@@ -133,6 +139,6 @@ public class LineBorder : AbstractMonoBehaviour
 
     private void UpdateColor()
     {
-        _renderer.material.color = _color;
+        _renderer.sharedMaterial.color = _color;
     }
 }
