@@ -39,16 +39,16 @@ public static class LocalizationHelpers
         {
             switch (input[i])
             {
-                case '0': output += "۰"; break;
-                case '1': output += "۱"; break;
-                case '2': output += "۲"; break;
-                case '3': output += "۳"; break;
-                case '4': output += "۴"; break;
-                case '5': output += "۵"; break;
-                case '6': output += "۶"; break;
-                case '7': output += "۷"; break;
-                case '8': output += "۸"; break;
-                case '9': output += "۹"; break;
+                case '0': output += "٠"; break;
+                case '1': output += "١"; break;
+                case '2': output += "٢"; break;
+                case '3': output += "٣"; break;
+                case '4': output += "٤"; break;
+                case '5': output += "٥"; break;
+                case '6': output += "٦"; break;
+                case '7': output += "٧"; break;
+                case '8': output += "٨"; break;
+                case '9': output += "٩"; break;
             }
         }
         return output;

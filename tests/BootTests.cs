@@ -272,7 +272,7 @@ public class BootTests : TestBase
 		I2.Loc.LocalizationManager.CurrentLanguage = "Chinese Simplified";
 		Assert.Equal("十四", LocalizationHelpers.GetLocalizedNumber(14));
 		I2.Loc.LocalizationManager.CurrentLanguage = "Arabic";
-		Assert.Equal("۱۲", LocalizationHelpers.GetLocalizedNumber(12));
+		Assert.Equal("١٢", LocalizationHelpers.GetLocalizedNumber(12));
 		I2.Loc.LocalizationManager.CurrentLanguage = "English";
 		Assert.Equal("12", LocalizationHelpers.GetLocalizedNumber(12));
 
