@@ -29,7 +29,8 @@ public class MenuPanelChapters : AbstractMenuPanel
 			if (!MenuScene.StartOnChapters)
 				return 0;
 
-			int levelIndex = LevelManager.Instance.GetLevelIndex(LevelManager.Instance.GetNextLevelScene(MenuScene.LastLevelScene));
+			Scenes nextLevel = LevelManager.Instance.GetNextLevelScene(MenuScene.LastLevelScene);
+			int levelIndex = _rows.FindIndex(row => row.Level.SceneID == nextLevel);
 
 			return levelIndex >= 0 ? levelIndex : 0;
 		}
@@ -170,6 +171,9 @@ public class MenuPanelChapters : AbstractMenuPanel
 			if (_rows[i].Level.LevelID == completedLevel.levelInfo.LevelID)
 				levelRow = i;
 		}
+
+		if (levelRow < 0)
+			yield break;
 
 		int nextLevelRow = levelRow + 1;
 		bool hasNextRow = nextLevelRow < _rows.Count;

@@ -130,18 +130,23 @@ public class MenuTests : TestBase
 		Assert.True(quit);
 	}
 
+	private MenuPanelChapters Chapters() => Menu<MenuPanelChapters>("_chaptersPanel", p =>
+	{
+		Children<MenuPanelChaptersRow>(p, "_rowTemplate", typeof(UISimpleButton), typeof(Animator), typeof(CanvasGroup));
+		Children<MenuPanelChaptersActRow>(p, "_actTemplate", typeof(Animator));
+		foreach (Component row in new Component[] { Get<MenuPanelChaptersRow>(p, "_rowTemplate"), Get<MenuPanelChaptersActRow>(p, "_actTemplate") })
+			Children<Text>(row, "_text", typeof(Localize));
+		ScrollRect scroll = Under<ScrollRect>(p, "Scroll");
+		(scroll.viewport, scroll.content) = (Under<RectTransform>(scroll, "Viewport"), Under<RectTransform>(scroll, "Content"));
+		Set(p, "_scrollRect", scroll);
+	});
+
 	[Fact]
 	public void M3_ChaptersListCompletedAndNextLevelsAndARowLoadsItsChapter()
 	{
 		PlayerData.Data.SetLevelComplete("bubbles");
 		PlayerData.Data.SetLevelComplete("drifting");
-		MenuPanelChapters chapters = Menu<MenuPanelChapters>("_chaptersPanel", p =>
-		{
-			Children<MenuPanelChaptersRow>(p, "_rowTemplate", typeof(UISimpleButton), typeof(Animator), typeof(CanvasGroup));
-			Children<MenuPanelChaptersActRow>(p, "_actTemplate", typeof(Animator));
-			foreach (Component row in new Component[] { Get<MenuPanelChaptersRow>(p, "_rowTemplate"), Get<MenuPanelChaptersActRow>(p, "_actTemplate") })
-				Children<Text>(row, "_text", typeof(Localize));
-		});
+		MenuPanelChapters chapters = Chapters();
 		Open(MenuScene.State.Chapters);
 
 		MenuPanelChaptersRow[] rows = chapters.GetComponentsInChildren<MenuPanelChaptersRow>();
@@ -151,6 +156,28 @@ public class MenuTests : TestBase
 		Click(rows[2].Button);
 
 		Assert.True(RunUntilScene("scene_level_lettingGo"));
+	}
+
+	[Fact]
+	public void M3_ReturningFromACompletedChapterAfterAnUnfinishedOneShowsTheList()
+	{
+		PlayerData.Data.SetLevelComplete("bubbles");
+		PlayerData.Data.SetLevelComplete("lettingGo");
+		Engine.SceneBuilders["scene_level_lettingGo"] = () => new GameObject("Level").AddComponent<LevelTestInput>();
+		Engine.LoadScene("scene_level_lettingGo");
+		Frames(1);
+		UnityEngine.Object.FindObjectOfType<LevelTestInput>().CompleteLevel();
+		Assert.True(RunUntilScene("scene_menu"));
+		Engine.RunUntil(() => !SceneLoader.LoadingInProgress);
+
+		MenuPanelChapters chapters = Chapters();
+		Debug.Messages.Clear(); // only what happens once the list is up counts here
+		Seconds(3);
+
+		AssertNoException();
+		Assert.Equal(MenuScene.State.Chapters, _menu.CurrentState);
+		Assert.True(chapters.GetComponent<CanvasGroup>().alpha > 0.95f);
+		Assert.Equal(new[] { "bubbles", "drifting" }, chapters.GetComponentsInChildren<MenuPanelChaptersRow>().Select(r => r.Level.LevelID));
 	}
 
 	[Fact]
