@@ -243,7 +243,7 @@ public class MenuPanelGallery : AbstractMenuPanel
             _swipeDistance = (_swipeEndPos - _swipeStartPos).magnitude;
             _swipeTime = _swipeEndTime - _swipeStartTime;
 
-            if (_swipeTime < _swipeMaxTime && _swipeDistance > _swipeMinDist)
+            if (LargeImageShown && _swipeTime < _swipeMaxTime && _swipeDistance > _swipeMinDist)
             {
                 HandleImageSwipe();
             }
