@@ -358,6 +358,7 @@ public class MenuPanelSettings : AbstractMenuPanel
         var resolutionText = resolution.x + "x" + resolution.y;
 
         _languageButtonText.font = fontToUse;
+        _graphicsButtonText.font = fontToUse;
         _soundButtonText.font = fontToUse;
         _musicButtonText.font = fontToUse;
         _paperEffectText.font = fontToUse;
