@@ -58,7 +58,10 @@ public class MenuPanelSettingsButton : ControllerInputMonoBehaviour, IPointerDow
 
     void InputTypeChanged(GameCore.InputType inputType)
     {
-        _button.interactable = inputType != GameCore.InputType.MouseKeyboard;
+        if (!enabled)
+            return;
+
+        _button.interactable = inputType == GameCore.InputType.MouseKeyboard;
     }
 
     protected override void LateUpdate()
