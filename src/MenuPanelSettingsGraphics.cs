@@ -53,6 +53,7 @@ public class MenuPanelSettingsGraphics : AbstractMenuPanel
         UpdateDynamicLocalization();
 
         // Button Listeners
+        _resolutionButton.onClick.AddListener(OnResolutionButtonPressed);
         _resolutionLeftButton.onClick.AddListener(DecrementResolutionIndex);
         _resolutionRightButton.onClick.AddListener(IncrementResolutionIndex);
         _fullscreenButton.onClick.AddListener(OnFullscreenButtonPressed);
@@ -159,7 +160,7 @@ public class MenuPanelSettingsGraphics : AbstractMenuPanel
 
         if (enable)
         {
-            _buttons.Add(_applySettingsButton);
+            if (!_buttons.Contains(_applySettingsButton)) _buttons.Add(_applySettingsButton);
         }
         else
         {
