@@ -179,8 +179,8 @@ public class MenuScene : AbstractMonoBehaviour
 		// and each frame closes a tenth of the gap.
 		Vector2 targetPosition = new Vector2(_currentPanel.Column * AbstractMenuPanel.GlobalSize.x * -1f, 0f);
 
-		Camera.backgroundColor = Color.LerpUnclamped(Camera.backgroundColor, _currentPanel.BackgroundColor, smooth);
-		_masterPanel.anchoredPosition = Vector2.LerpUnclamped(_masterPanel.anchoredPosition, targetPosition, smooth);
+		Camera.backgroundColor = Color.Lerp(Camera.backgroundColor, _currentPanel.BackgroundColor, smooth);
+		_masterPanel.anchoredPosition = Vector2.Lerp(_masterPanel.anchoredPosition, targetPosition, smooth);
 	}
 
 
