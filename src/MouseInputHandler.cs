@@ -38,5 +38,6 @@ public class MouseInputHandler : MonoBehaviour, IPointerEnterHandler, IPointerEx
         // events; the check covers a missing manager.
         if(CursorManager.Instance != null)
             CursorManager.Instance.MouseExit(gameObject);
+        _mouseOver = false;
     }
 }
