@@ -55,6 +55,10 @@ public class PlayerCollageImageData
 			Height = value.height;
 			CurrentState = State.Available;
 			PlayerData.Data.Save();
+			if (_collageImageTexture != null && _collageImageTexture != value && _collageImageTexture != Resources.Load<Texture2D>(PATH_TEXTURE))
+			{
+				Object.Destroy(_collageImageTexture);
+			}
 			_collageImageTexture = new Texture2D(Width, Height);
 			_collageImageTexture.LoadImage(CollageImageData);
 			_material.mainTexture = _collageImageTexture;
