@@ -41,6 +41,7 @@ namespace Puzzles.Dial
 		/// between 0 and this value.
 		/// </summary>
 		private float _cachedRendererPosition;
+		private bool _ownsRenderTexture;
 
 		protected override void Awake() {
 			base.Awake();
@@ -61,6 +62,12 @@ namespace Puzzles.Dial
 		{
 			base.Start();
 			_dialPuzzleInput.Setup(this);
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (_ownsRenderTexture && _renderTexture != null) { Destroy(_renderTexture); }
 		}
 
 		protected override void Update() {
@@ -102,7 +109,7 @@ namespace Puzzles.Dial
 			if(_dialPuzzleRenderer != null) {
 				// A 1024×1024 texture with a 24-bit depth buffer is created only when none was
 				// assigned in the Inspector.
-				if (_renderTexture == null) { _renderTexture = new RenderTexture(1024, 1024, 24); }
+				if (_renderTexture == null) { _renderTexture = new RenderTexture(1024, 1024, 24); _ownsRenderTexture = true; }
 				_dialPuzzleRenderer.Setup(this, _renderTexture);
 			}
 		}
