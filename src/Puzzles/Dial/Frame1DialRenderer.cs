@@ -54,6 +54,16 @@ namespace Puzzles.Dial {
 			base.OnPuzzleStart(puzzle);
 			_secondaryRenderCamera.enabled = true;
 		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (_renderTexture == null) { return; }
+			if (_secondaryRenderCamera != null) { _secondaryRenderCamera.targetTexture = null; }
+			_renderTexture.Release();
+			Destroy(_renderTexture);
+			_renderTexture = null;
+		}
 		#endregion
 
 		#region Functions
