@@ -289,6 +289,42 @@ public class PuzzleTests : TestBase
 	}
 
 	[Fact]
+	public void P4_TheFourthFrameRendererWithTwoDialsDrawsWithoutErrorAndSolves()
+	{
+		World();
+		DialPuzzle puzzle = null;
+		DialPuzzleInputRow[] rows = new DialPuzzleInputRow[2];
+		Engine.Build(() =>
+		{
+			puzzle = new GameObject("Dial").AddComponent<DialPuzzle>();
+			Set(puzzle, "_dialPuzzleRenderer", Child<Frame4DialRenderer>(puzzle.transform, Vector3.zero, "Renderer"));
+			DialPuzzleInput input = Child<DialPuzzleInput>(puzzle.transform, Vector3.zero, "Input");
+			for (int i = 0; i < 2; i++)
+			{
+				rows[i] = Piece<DialPuzzleInputRow>(input.transform, new Vector3(0, -2 * i, 0), "Row");
+				rows[i].GetComponent<BoxCollider2D>().size = new Vector2(5, 1);
+				Set(rows[i], "_touchable", rows[i].gameObject.AddComponent<Touchable>());
+			}
+			Set(input, "_dials", rows);
+			Set(input, "_domains", new[] { 1f, 1f });
+			Set(puzzle, "_dialPuzzleInput", input);
+		});
+		Frames(1);
+		puzzle.ShowPuzzle();
+		Seconds(2);
+		AssertNoException();
+		Func<int> completed = Completions(puzzle);
+		foreach (DialPuzzleInputRow row in rows)
+		{
+			Vector3 at = row.transform.position;
+			DragAndHold(at, at + new Vector3(-Get<float>(row, "_value") / 2, 0, 0));
+			Seconds(2);
+		}
+		Assert.Equal(1, completed());
+		AssertNoException();
+	}
+
+	[Fact]
 	public void P5_JoiningTheDotsInOrderSolvesTheDotsPuzzle()
 	{
 		World();

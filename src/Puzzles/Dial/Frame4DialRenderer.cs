@@ -46,11 +46,11 @@ namespace Puzzles.Dial
             float totalWeight = 0;
 
             if(values[0] > 0) {
-                totalWeight +=  ApplySoftCurve(PingPong(values[1])) * 1.4f;    
+                totalWeight +=  ApplySoftCurve(PingPong(values[0])) * 1.4f;    
             }
 
             if(values[1] > 0) {
-                totalWeight +=  ApplySoftCurve(PingPong(values[2])) * 0.6f;    
+                totalWeight +=  ApplySoftCurve(PingPong(values[1])) * 0.6f;    
             }
 
             totalWeight /= values.Length;
@@ -58,11 +58,11 @@ namespace Puzzles.Dial
             float speedWeigth = 0;
 
             if(values[0] > 0) {
-                speedWeigth +=  ApplySoftCurve(PingPong(values[1])) * 0.6f;    
+                speedWeigth +=  ApplySoftCurve(PingPong(values[0])) * 0.6f;    
             }
 
             if(values[1] > 0) {
-                speedWeigth +=  ApplySoftCurve(PingPong(values[2])) * 1.4f;    
+                speedWeigth +=  ApplySoftCurve(PingPong(values[1])) * 1.4f;    
             }
 
             speedWeigth /= values.Length;
