@@ -53,6 +53,18 @@ public class CameraZoomPanController : AbstractMonoBehaviour
 
 		_currentRegion = new CameraRegion(_inner.region);
 	}
+
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+
+		if (TouchInputManager.Instance != null)
+		{
+			TouchInputManager.Instance.OnTouchBeginEvent -= OnTouchBegin;
+			TouchInputManager.Instance.OnTouchingEvent -= OnTouching;
+			TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+		}
+	}
 	protected override void Update()
 	{
 		base.Update();

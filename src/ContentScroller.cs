@@ -120,6 +120,18 @@ public class ContentScroller : ControllerInputMonoBehaviour
 
         SetInput(_scrollingEnabled || _enabledOnStart);
     }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        if (TouchInputManager.Instance != null)
+        {
+            TouchInputManager.Instance.OnTouchBeginEvent -= OnTouchBegin;
+            TouchInputManager.Instance.OnTouchingEvent -= OnTouching;
+            TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+        }
+    }
     
     protected override void LateUpdate()
     {

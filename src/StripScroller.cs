@@ -92,6 +92,18 @@ public class StripScroller : AbstractMonoBehaviour
         }
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        if (TouchInputManager.Instance != null)
+        {
+            TouchInputManager.Instance.OnTouchBeginEvent -= OnTouchBegin;
+            TouchInputManager.Instance.OnTouchingEvent -= OnTouching;
+            TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+        }
+    }
+
     protected override void Update()
     {
         base.Update();

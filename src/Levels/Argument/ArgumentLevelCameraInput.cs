@@ -81,6 +81,18 @@ namespace Levels.Argument
             _touchHintHelper = new TouchHintHelper(this, 1f, 0f, false);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchBeginEvent -= OnTouchBegin;
+                TouchInputManager.Instance.OnTouchingEvent -= OnTouching;
+                TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+            }
+        }
+
         protected override void Update()
         {
             base.Update();

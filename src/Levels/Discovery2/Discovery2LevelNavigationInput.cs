@@ -16,6 +16,16 @@ namespace Levels.Discovery2
     
             TouchInputManager.Instance.OnTapEvent += HandleTap;
         }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTapEvent -= HandleTap;
+            }
+        }
         
         internal void Setup(Discovery2LevelTimelineController controller)
         {

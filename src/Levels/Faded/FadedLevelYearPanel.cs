@@ -13,6 +13,16 @@ namespace Levels.Faded
             TouchInputManager.Instance.OnTouchEndEvent += OnTouchEnd;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+            }
+        }
+
         protected override void LateUpdate()
         {
             base.LateUpdate();

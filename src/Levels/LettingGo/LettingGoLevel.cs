@@ -147,6 +147,17 @@ public class LettingGoLevel : AbstractLevel
         StartCoroutine(coroutine_Start());
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        if (TouchInputManager.Instance != null)
+        {
+            TouchInputManager.Instance.OnTouchBeginEvent -= OnTouchBegin;
+            TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+        }
+    }
+
     private void OnStartClicked()
     {
         _started = true;

@@ -12,6 +12,16 @@ namespace Levels.MoveOn
             TouchInputManager.Instance.OnTouchEndEvent += OnTouchEnd;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+            }
+        }
+
         protected override void LateUpdate()
         {
             base.LateUpdate();

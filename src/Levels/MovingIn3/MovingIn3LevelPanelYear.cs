@@ -11,6 +11,14 @@ namespace Levels.MovingIn3 {
             TouchInputManager.Instance.OnTouchEndEvent += OnTouchEnd;
         }
 
+        protected override void OnDestroy() {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null) {
+                TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+            }
+        }
+
         protected override void LateUpdate() {
             base.LateUpdate();
             if (this._isComplete) {

@@ -28,6 +28,16 @@ namespace Puzzles.Dots
             TouchInputManager.Instance.OnTouchEndEvent += OnTouchEnd;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+            }
+        }
+
         private void OnTouchEnd(TouchInfo touch)
         {
             if (!this._isSolvedOnTouchEnd)

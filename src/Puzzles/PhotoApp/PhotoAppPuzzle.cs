@@ -62,6 +62,17 @@ namespace Puzzles.PhotoApp
             InputEnabled = true;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchBeginEvent -= OnDismissTouch;
+                TouchInputManager.Instance.OnTouchEndEvent -= OnDismissRelease;
+            }
+        }
+
         private void OnDotTap()
         {
             if (!InputEnabled)

@@ -19,6 +19,18 @@ namespace Puzzles.PhotoApp
             TouchInputManager.Instance.OnDragEvent += OnDrag;
             TouchInputManager.Instance.OnDragEndEvent += OnDragEnd;
         }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnDragBeginEvent -= OnDragBegin;
+                TouchInputManager.Instance.OnDragEvent -= OnDrag;
+                TouchInputManager.Instance.OnDragEndEvent -= OnDragEnd;
+            }
+        }
 	
         private void OnDragBegin(TouchInfo touch)
         {

@@ -253,6 +253,17 @@ namespace Puzzles.Polaroid
             TouchInputManager.Instance.OnTouchEndEvent -= EnableDismiss;
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchEndEvent -= EnableDismiss;
+                TouchInputManager.Instance.OnTouchEndEvent -= OnDismiss;
+            }
+        }
+
         private void CheckValueThreshold()
         {
             if (_valueThresholdReached) return;

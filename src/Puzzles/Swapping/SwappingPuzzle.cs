@@ -190,6 +190,11 @@ namespace Puzzles.Swapping
 			base.OnDestroy();
 
 			Destroy(_material);
+
+			if (TouchInputManager.Instance != null)
+			{
+				TouchInputManager.Instance.OnDragBeginEvent -= OnDragBegin;
+			}
 		}
 
 		private void OnDragBegin(TouchInfo touch)

@@ -17,6 +17,14 @@ namespace Levels.Moving.In {
             TouchInputManager.Instance.OnTouchEndEvent += this.OnTouchEnd;
         }
 
+        protected override void OnDestroy() {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null) {
+                TouchInputManager.Instance.OnTouchEndEvent -= this.OnTouchEnd;
+            }
+        }
+
         private void OnTouchEnd(TouchInfo touch) {
             if(this._isComplete) {
                 return;
