@@ -138,6 +138,12 @@ namespace Puzzles.Dream
             // Frees the render texture's GPU memory, which the object's own destruction does not
             // handle.
             this.ReleaseRenderTexture();
+            if (this._renderTexture != null)
+                Destroy(this._renderTexture);
+            if (this._render != null)
+                Destroy(this._render);
+            if (this._beforeMaterial != null)
+                Destroy(this._beforeMaterial);
         }
 
         protected override void OnPuzzleStart()
