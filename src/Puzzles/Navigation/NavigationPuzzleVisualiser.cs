@@ -128,10 +128,16 @@ namespace Puzzles.Navigation {
 		}
 
 		private void HideTargetIndicator() {
+			if (_pinCoroutine != null) {
+				CoroutineRunner.Instance.StopCoroutine(_pinCoroutine);
+			}
 			_pinCoroutine = _targetIndicator.TweenScale(_targetIndicator.localScale, Vector3.zero, _hidePinTime, Easing.Type.ElasticIn);
 		}
 
 		private void ShowTargetIndicator() {
+			if (_pinCoroutine != null) {
+				CoroutineRunner.Instance.StopCoroutine(_pinCoroutine);
+			}
 			_pinCoroutine = _targetIndicator.TweenScale(_targetIndicator.localScale, Vector3.one, _hidePinTime, Easing.Type.ElasticOut);
 		}
 
