@@ -115,6 +115,12 @@ namespace Puzzles.Photo
         }
         protected override void OnDestroy()
         {
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchBeginEvent -= OnDismissTouch;
+                TouchInputManager.Instance.OnTouchEndEvent -= OnDismissRelease;
+            }
+
             _touchable.UnregisterControllerCursorEvents();
         }
         protected override void Update()
