@@ -78,6 +78,7 @@ namespace Puzzles.Photo
                     if (!_controllerDragging)
                     {
                         OnDragBegin(_controllerTouchInfo);
+                        _shakePosition = CanvasToScreen(_initialPosition);
                     }
 
                     _controllerDragging = true;
@@ -90,7 +91,7 @@ namespace Puzzles.Photo
                         lerpedPosition = _initialPosition + (lerpedPosition - _initialPosition).normalized * CONTROLLER_DRAG_LIMITS;
                     }
 
-                    HandleDrag(lerpedPosition, lerpedPosition - _initialPosition);
+                    HandleDrag(CanvasToScreen(lerpedPosition), CanvasToScreen(lerpedPosition - _initialPosition));
                     _lastTargetPosition = lerpedPosition;
 
                 }
@@ -109,6 +110,11 @@ namespace Puzzles.Photo
 
         #endregion 
         #region Touch Methods 
+
+        private static Vector2 CanvasToScreen(Vector2 canvasVector)
+        {
+            return new Vector2(canvasVector.x / CANVAS_WIDTH * Screen.width, canvasVector.y / CANVAS_HEIGHT * Screen.height);
+        }
 
         private void OnDrag(TouchInfo touch)
         {
@@ -149,6 +155,7 @@ namespace Puzzles.Photo
             if (IsDragging) return;
 
             _touchInfo = touch;
+            _shakePosition = touch.position;
             _dragOffset = (Vector2)_transform.localPosition - _initialPosition;
             OnDragBeginEvent?.Invoke();
         }
