@@ -77,7 +77,7 @@ namespace Puzzles.PhotoApp
             {
                 if (OnZoomEvent != null)
                 {
-                    float dir = Vector2.Dot(touch.deltaPosition, (_firstTouch.position - _secondTouch.position).normalized);
+                    float dir = Vector2.Dot(touch.deltaPosition, (_secondTouch.position - _firstTouch.position).normalized);
                     OnZoomEvent(dir);
                 }
 
@@ -95,7 +95,6 @@ namespace Puzzles.PhotoApp
 
             if (_secondTouch != null && _secondTouch.fingerId == touch.fingerId)
             {
-                _firstTouch = null;
                 _secondTouch = null;
             }
         }
