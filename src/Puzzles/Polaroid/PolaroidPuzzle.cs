@@ -129,7 +129,7 @@ namespace Puzzles.Polaroid
         {
             if (_isTouching) return;
             
-            _dragOffset = (Vector2)((Vector3)GetWorldPoint(touch.position) + (_image.transform.position - _dimensions.EndPosition));
+            _dragOffset = (Vector2)((Vector3)GetWorldPoint(touch.position) - (_image.transform.position - _dimensions.EndPosition));
             _touchInfo = touch;
         }
 
