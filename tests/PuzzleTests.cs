@@ -407,23 +407,22 @@ public class PuzzleTests : TestBase
 		Assert.Equal(1, completed());
 	}
 
-	[Fact]
-	public void P16_SwappingMixedPiecesBackByTappingPairsSolvesTheSwappingPuzzle()
+	/// <summary>A swapping puzzle of pieces in a row, each a neighbour of the next.</summary>
+	private SwappingPuzzle Swapping(SwappingPuzzlePiece[] pieces)
 	{
 		World();
 		SwappingPuzzle puzzle = null;
-		SwappingPuzzlePiece[] pieces = new SwappingPuzzlePiece[3];
 		Engine.Build(() =>
 		{
 			Transform holder = new GameObject("Pieces").transform;
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < pieces.Length; i++)
 			{
 				GameObject piece = Piece<MeshRenderer>(holder, new Vector3(i - 1, 0, 0)).gameObject;
 				piece.AddComponent<Touchable>();
 				piece.AddComponent<ImageSlicerMetadata>();
 				pieces[i] = piece.AddComponent<SwappingPuzzlePiece>();
 			}
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < pieces.Length; i++)
 				Set(pieces[i].GetComponent<ImageSlicerMetadata>(), "_neighbors", Array.ConvertAll(Array.FindAll(pieces, p => Mathf.Abs(Array.IndexOf(pieces, p) - i) == 1), p => p.gameObject));
 			GameObject go = new GameObject("Swapping");
 			go.AddComponent<MeshImageSlicer>();
@@ -432,6 +431,14 @@ public class PuzzleTests : TestBase
 			Set(puzzle, "_pieces", pieces);
 		});
 		Frames(60);
+		return puzzle;
+	}
+
+	[Fact]
+	public void P16_SwappingMixedPiecesBackByTappingPairsSolvesTheSwappingPuzzle()
+	{
+		SwappingPuzzlePiece[] pieces = new SwappingPuzzlePiece[3];
+		SwappingPuzzle puzzle = Swapping(pieces);
 		Func<int> completed = Completions(puzzle);
 		foreach (SwappingPuzzlePiece piece in pieces)
 		{
@@ -442,6 +449,21 @@ public class PuzzleTests : TestBase
 			Frames(60);
 		}
 		Assert.Equal(1, completed());
+	}
+
+	[Fact]
+	public void P16_ATwoPiecePuzzleStartsSwappedAndOneSwapSolvesIt()
+	{
+		SwappingPuzzlePiece[] pieces = new SwappingPuzzlePiece[2];
+		SwappingPuzzle puzzle = Swapping(pieces);
+		Func<int> completed = Completions(puzzle);
+		Assert.False(puzzle.IsSolved);
+		Assert.Equal((Vector2)pieces[1].StartPosition, pieces[0].Position);
+		Tap(At(pieces[0].Position));
+		Tap(At(pieces[1].Position));
+		Frames(60);
+		Assert.Equal(1, completed());
+		AssertNoException();
 	}
 
 	[Fact]

@@ -118,6 +118,7 @@ namespace Puzzles.Swapping
 
 		private Material _material;
 		private LineBorder _puzzleBorder;
+		private float _pieceOutlineAlpha;
 
 		[SerializeField, HideInInspector]
 		private SwappingPuzzlePiece[] _pieces;
@@ -137,12 +138,15 @@ namespace Puzzles.Swapping
 			base.Awake();
 
 			// Create the puzzle border
-			_puzzleBorder = LineBorder.Create(new Vector2(1f, 1f), _puzzleOutlineThickness, Color.black);
+			_puzzleBorder = LineBorder.Create(new Vector2(1f, 1f), _puzzleOutlineThickness, _puzzleOutlineColor);
 			_puzzleBorder.transform.SetParent(transform, false);
 			_puzzleBorder.transform.SetLocalPosition(z:-0.1f);
 
 			// Instantiate the material
 			_material = new Material(panelMaterial);
+
+			// Cache the configured piece outline alpha
+			_pieceOutlineAlpha = _pieceOutlineColor.a;
 
 			// Create the selection list
 			_selection = new List<SwappingPuzzlePiece>();
@@ -282,7 +286,7 @@ namespace Puzzles.Swapping
 			_puzzleBorder.Color = border;
 
 			border = PieceOutlineColor;
-			border.a = alpha;
+			border.a = alpha * _pieceOutlineAlpha;
 			PieceOutlineColor = border;
 
 			_material.SetFloat("_Alpha", alpha);
@@ -324,8 +328,7 @@ namespace Puzzles.Swapping
 		{
 			for (int i = 0; i < _pieces.Length; i++)
 			{
-				int j = i;
-				while (j == i) j = Random.Range(0, _pieces.Length);
+				int j = Random.Range(i, _pieces.Length);
 
 				// Cache position
 				Vector3 cache = _pieces[i].transform.localPosition;
