@@ -57,7 +57,7 @@ namespace Puzzles.Tuning
             {
                 periodicValue = Easing.EaseOutQuint(0, 1, Mathf.InverseLerp(0f, 0.25f, periodicValue));
             }
-            if (periodicValue > 0.25f && periodicValue < 0.5f)
+            else if (periodicValue > 0.25f && periodicValue < 0.5f)
             {
                 periodicValue = Easing.EaseOutQuint(0, 1, Mathf.InverseLerp(0.25f, 0.5f, periodicValue));
             }
@@ -79,7 +79,7 @@ namespace Puzzles.Tuning
             {
                 periodicValue = Easing.EaseOutQuint(0, 1, Mathf.InverseLerp(0f, 0.25f, periodicValue));
             }
-            if (periodicValue > 0.25f && periodicValue < 0.5f)
+            else if (periodicValue > 0.25f && periodicValue < 0.5f)
             {
                 periodicValue = Easing.EaseOutQuint(0, 1, Mathf.InverseLerp(0.25f, 0.5f, periodicValue));
             }
