@@ -76,8 +76,8 @@ public class PuzzleTests3 : TestBase
 		Assert.Equal(1, completed());
 	}
 
-	[Fact]
-	public void P20_Tuning_TurningTheTunerToItsSolutionAndLettingGoSolvesThePuzzle()
+	/// <summary>A crash level holding one tuning puzzle, its tuner set half way round.</summary>
+	private CrashPuzzle Crash(Action<VisualTuner> setup = null)
 	{
 		World();
 		CrashPuzzle puzzle = null;
@@ -94,9 +94,17 @@ public class PuzzleTests3 : TestBase
 			tuner.gameObject.AddComponent<BoxCollider>();
 			tuner.tunerRenderer = tuner.gameObject.AddComponent<MeshRenderer>();
 			tuner.initialValue = 0.5f;
+			setup?.Invoke(tuner);
 			Set(level, "_puzzles", new[] { puzzle });
 			Set(level, "_renderTexture", new GameObject("RenderCamera").AddComponent<Camera>().gameObject.AddComponent<CrashRenderTexture>());
 		});
+		return puzzle;
+	}
+
+	[Fact]
+	public void P20_Tuning_TurningTheTunerToItsSolutionAndLettingGoSolvesThePuzzle()
+	{
+		CrashPuzzle puzzle = Crash();
 		Func<int> completed = Completions(puzzle);
 		Frames(5);
 		Assert.False(puzzle.IsSolved);
@@ -109,6 +117,25 @@ public class PuzzleTests3 : TestBase
 
 		Assert.True(Engine.RunUntil(() => completed() == 1, 120));
 		Assert.True(puzzle.IsSolved);
+	}
+
+	[Fact]
+	public void P20_Tuning_ASpinningTunerWithNoSecondRendererSpinsAndSolves()
+	{
+		CrashPuzzle puzzle = Crash(tuner => tuner.gameObject.AddComponent<SpinTunerBehaviour>());
+		TuningRenderContent content = Get<TuningRenderContent>(puzzle, "_renderContent");
+		content.secondRenderer = null;
+		Func<int> completed = Completions(puzzle);
+		Frames(5);
+		AssertNoException();
+		Assert.True(content.spin);
+
+		PointerDown(At(Vector3.zero));
+		for (int i = 1; i <= 10; i++) PointerMove(At(new Vector3(0.04f * i, 0, 0)));
+		Frames(10);
+		PointerUp();
+		Assert.True(Engine.RunUntil(() => completed() == 1, 120));
+		AssertNoException();
 	}
 
 	[Fact]

@@ -83,7 +83,7 @@ namespace Puzzles.Tuning
             _spinValue += Time.deltaTime * spinSpeed;
             _spinValue %= 1;
             transform.SetEulerAngles(z: _spinValue * 360f);
-            secondRenderer.transform.SetEulerAngles(z:_spinValue * 360f);
+            if (secondRenderer != null) secondRenderer.transform.SetEulerAngles(z:_spinValue * 360f);
         }
 
         private void Pan()
@@ -97,7 +97,7 @@ namespace Puzzles.Tuning
         {
             _radialValue += Time.deltaTime * radialSpeed;
             transform.SetLocalPosition(y: _originalPosition.y + radius * Mathf.Sin(_radialValue));
-            secondRenderer.transform.SetLocalPosition(y: _secondRendererOriginalPosition.y - radius * Mathf.Sin(_radialValue));
+            if (secondRenderer != null) secondRenderer.transform.SetLocalPosition(y: _secondRendererOriginalPosition.y - radius * Mathf.Sin(_radialValue));
 
         }
 
@@ -137,8 +137,8 @@ namespace Puzzles.Tuning
 	        transform.localRotation = _originalRotation;
             _renderer.material.mainTextureOffset = Vector2.zero;
 
-	        secondRenderer.transform.localPosition = _secondRendererOriginalPosition;
-	        secondRenderer.transform.localRotation = _secondRendererOriginalRotation;
+	        if (secondRenderer != null) secondRenderer.transform.localPosition = _secondRendererOriginalPosition;
+	        if (secondRenderer != null) secondRenderer.transform.localRotation = _secondRendererOriginalRotation;
 
         }
 	
