@@ -77,13 +77,13 @@ namespace Renmelor.CSM
             LevelUI.Instance.SetFaderColor(useCustomColor ? customColor : Camera.main.backgroundColor);
 
             yield return _csm.StartCoroutine(
-                coroutine_TweenFaderAlpha(0, 1, durationStart * 0.5f, ColorFadeIn)
+                coroutine_TweenFaderAlpha(0, 1, durationStart, ColorFadeIn)
             );
 
             LevelCamera.Instance.Set(_to.CameraRegion);
 
             yield return _csm.StartCoroutine(
-                coroutine_TweenFaderAlpha(1, 0, durationEnd * 0.5f, ColorFadeOut)
+                coroutine_TweenFaderAlpha(1, 0, durationEnd, ColorFadeOut)
             );
         }
 
