@@ -81,7 +81,7 @@ public class SceneSessionReader {
 
         private TimeSpan GetTotalPlaytime() {
             SceneSession endSession = _sceneSessions.Where(s => IsEndEvent(s)).FirstOrDefault();
-            if (endSession == null) endSession = _sceneSessions[_sceneSessions.Length - 2];
+            if (endSession == null) endSession = _sceneSessions[_sceneSessions.Length - 1];
             TimeSpan nonLevelTimeSpan = 
                 new TimeSpan(scenes.Where(s => s.sceneType != SingleScenePlaythroughData.SceneType.Level).Sum(s => s.timeSpan.Ticks));
             TimeSpan playThroughTime = endSession.Timestamp.Subtract(_sceneSessions[0].Timestamp);
@@ -125,8 +125,10 @@ public class SceneSessionReader {
         if (sceneSessions.Count == 0) return;
         if (sceneSessions.Where(s => 
                 s.Type == SceneSession.EventType.EndedWithComplete ||
-                s.Type == SceneSession.EventType.EndedWithoutComplete).Count() == 0) 
+                s.Type == SceneSession.EventType.EndedWithoutComplete).Count() == 0) {
+            sceneSessions.Clear();
             return;
+        }
         MultipleScenePlaythroughData data = new MultipleScenePlaythroughData(sceneSessions.ToArray());
         playthroughs.Add(data);
         sceneSessions.Clear();
