@@ -22,7 +22,8 @@ public class ScreenSpaceAspectEnforcer : MonoBehaviour
     void Awake()
     {
         _rectTransform = transform as RectTransform;
-        _canvasRect = GetComponentInParent<Canvas>().transform as RectTransform;
+        var canvas = GetComponentInParent<Canvas>();
+        _canvasRect = canvas != null ? canvas.transform as RectTransform : null;
         // Without a canvas rect, the object is stretched to fill its parent and the component
         // disables itself.
         if (_canvasRect == null)
