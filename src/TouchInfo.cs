@@ -329,7 +329,7 @@ public class TouchInfo
         // Abort if untracked touch already ended
         if (this.phase == TouchPhase.Ended || this.phase == TouchPhase.Canceled)
         {
-            if (!(Input.GetMouseButton(0))) return;
+            if (!(Input.GetMouseButton(index))) return;
         }
 
         var p = TouchInputManager.Instance.GetPointerData(-1);
