@@ -100,6 +100,7 @@ public sealed class Touchable : AbstractMonoBehaviour,
         base.OnDestroy();
         UnregisterTouchable(gameObject);
         UnregisterTouchEvents();
+        UnregisterControllerCursorEvents();
     }
 
     private void Log(string message)
