@@ -75,6 +75,8 @@ public static class UIUtilities
         // hidden is the scrollable length: content 1000 and view 400 leave 600, so a distance of
         // 150 maps to 0.25.
         float hidden = contentSize - viewSize;
+        if (hidden <= 0)
+            return 0;
         return distance / hidden;
     }
 
