@@ -120,6 +120,18 @@ public class ContentScroller : ControllerInputMonoBehaviour
 
         SetInput(_scrollingEnabled || _enabledOnStart);
     }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+
+        if (TouchInputManager.Instance != null)
+        {
+            TouchInputManager.Instance.OnTouchBeginEvent -= OnTouchBegin;
+            TouchInputManager.Instance.OnTouchingEvent -= OnTouching;
+            TouchInputManager.Instance.OnTouchEndEvent -= OnTouchEnd;
+        }
+    }
     
     protected override void LateUpdate()
     {
@@ -307,7 +319,7 @@ public class ContentScroller : ControllerInputMonoBehaviour
             
             // Touch hint
             if (_scrollingEnabled)
-                _touchHintHelper.PlayTouchHint(() => _scrollingEnabled);
+                _touchHintHelper?.PlayTouchHint(() => _scrollingEnabled);
                 
             return;
         }

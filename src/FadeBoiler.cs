@@ -44,6 +44,15 @@ public class FadeBoiler : AbstractMonoBehaviour
 	}
 	
 	
+	// Called when the script object is disabled
+	protected override void OnDisable()
+	{
+		base.OnDisable();
+		
+		this.StopAllCoroutines();
+	}
+	
+	
 	// Boils between frames depending on the mode the boiler is in
 	private IEnumerator coroutine_Boil()
 	{
@@ -74,6 +83,10 @@ public class FadeBoiler : AbstractMonoBehaviour
 					    // Wait for some time
 					    yield return this.WaitForSeconds(this.delayTime);
 				    }
+
+				    // Wait a frame when there is nothing to play
+				    if (_frames.Length == 0)
+					    yield return null;
 
 				    break;
 			    
@@ -114,6 +127,13 @@ public class FadeBoiler : AbstractMonoBehaviour
 	// Fades between two frames
 	private IEnumerator coroutine_FadeFrames(SpriteRenderer outFrame, SpriteRenderer inFrame, float time)
 	{
+		// A lone frame that is already shown has nothing to fade to
+		if (outFrame == inFrame && inFrame.enabled)
+		{
+			yield return null;
+			yield break;
+		}
+
 		// Render the frames immediately
 		outFrame.sortingOrder = this.backSortingLayer;
 		inFrame.sortingOrder = this.frontSortingLayer;
@@ -140,7 +160,8 @@ public class FadeBoiler : AbstractMonoBehaviour
 		inFrame.color = inFrame.color.ToOpaque();
 		
 		// Hide the frame that faded out
-		outFrame.enabled = false;
+		if (outFrame != inFrame)
+			outFrame.enabled = false;
 	}
 	
 	

@@ -172,6 +172,7 @@ public class ChapterTests2 : TestBase
 		FadedLevelPanelMom mom = null;
 		MomTalkingMinigame game = null;
 		ContentNode end = null;
+		FadedLevelPanelWork work = null;
 		FadedLevel level = Chapter<FadedLevel>("faded", l =>
 		{
 			title = Panel<FadedLevelTitlePanel>(l, "Title");
@@ -187,7 +188,9 @@ public class ChapterTests2 : TestBase
 			Set(mom, "_importantKey", "yes");
 			Set(l, "_contentSequence", Sequence(l, title, year, mom, end = Panel<ContentNode>(l, "End")));
 			ShownButton(l, "_endButton");
+			work = Panel<FadedLevelPanelWork>(l, "Work");
 		});
+		Assert.Equal(0, Get<Boiler>(work, "_typingBoiler").transform.childCount); // the work panel's typing boiler has no frames to boil, yet the level runs on
 		Assert.True(Get<string[]>(game, "_keys").Length >= 2, "no two mom terms under " + FadedLevelPanelMom.KEY_FORMAT + ": her choices would be dealt for ever");
 
 		Press(Button(title, "_navButton"));
@@ -367,15 +370,23 @@ public class ChapterTests2 : TestBase
 	{
 		InspirationLevelFlorencePanel florence = null;
 		InspirationLevelDrawingPanel drawing = null;
-		Chapter<InspirationLevel>("inspiration", l =>
+		// An early callback turns the scroller's input on once the scene is loaded, before the scroller's first frame.
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> early = (scene, mode) => Get<ContentScroller>(florence, "_scroller").SetInput(true);
+		SceneManager.sceneLoaded += early;
+		try
 		{
-			florence = Panel<InspirationLevelFlorencePanel>(l, "Florence");
-			drawing = Panel<InspirationLevelDrawingPanel>(l, "Drawing");
-			Scroller(florence, "_scroller", new Vector3(2, 0, 0));
-			Dream(drawing, "_notepadPuzzle");
-			Sequence(l, florence, drawing);
-			Set(l, "_endPanel", drawing);
-		});
+			Chapter<InspirationLevel>("inspiration", l =>
+			{
+				florence = Panel<InspirationLevelFlorencePanel>(l, "Florence");
+				drawing = Panel<InspirationLevelDrawingPanel>(l, "Drawing");
+				Scroller(florence, "_scroller", new Vector3(2, 0, 0));
+				Dream(drawing, "_notepadPuzzle");
+				Sequence(l, florence, drawing);
+				Set(l, "_endPanel", drawing);
+			});
+		}
+		finally { SceneManager.sceneLoaded -= early; }
+		AssertNoException();
 
 		ScrollToEnd(Get<ContentScroller>(florence, "_scroller"));
 		Solve(Get<AbstractPuzzle>(Get<Component>(florence, "_paper"), "_puzzle"));

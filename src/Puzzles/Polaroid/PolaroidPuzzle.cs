@@ -129,7 +129,7 @@ namespace Puzzles.Polaroid
         {
             if (_isTouching) return;
             
-            _dragOffset = (Vector2)((Vector3)GetWorldPoint(touch.position) + (_image.transform.position - _dimensions.EndPosition));
+            _dragOffset = (Vector2)((Vector3)GetWorldPoint(touch.position) - (_image.transform.position - _dimensions.EndPosition));
             _touchInfo = touch;
         }
 
@@ -251,6 +251,17 @@ namespace Puzzles.Polaroid
         {
             TouchInputManager.Instance.OnTouchEndEvent += OnDismiss;
             TouchInputManager.Instance.OnTouchEndEvent -= EnableDismiss;
+        }
+
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            if (TouchInputManager.Instance != null)
+            {
+                TouchInputManager.Instance.OnTouchEndEvent -= EnableDismiss;
+                TouchInputManager.Instance.OnTouchEndEvent -= OnDismiss;
+            }
         }
 
         private void CheckValueThreshold()

@@ -82,6 +82,8 @@ namespace Levels.Minigames.Painting
 			base.OnDestroy();
 
 			_renderTexture.Release();
+			Destroy(_renderTexture);
+			Destroy(_brushMaterial);
 		}
 
 		protected override void Update()
@@ -100,6 +102,7 @@ namespace Levels.Minigames.Painting
 			if (_renderTexture != null)
 			{
 				_renderTexture.Release();
+				Destroy(_renderTexture);
 				_renderTexture = null;
 			}
 
