@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// P12 (photo app) and P15 (roller) have no completion rule in the first commit, so no test can reach their complete event.
+// The photo app and roller puzzles have no completion rule, so no test can reach their complete event.
 public class PuzzleTests2 : TestBase
 {
 
