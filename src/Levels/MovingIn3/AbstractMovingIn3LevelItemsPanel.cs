@@ -192,7 +192,7 @@ namespace Levels.MovingIn3
 								}
 							}
 
-							if(krishItemCount >= 3) isKrish = false;
+							if(krishItemCount >= KRISH_REQUIRED_ITEM_COUNT) isKrish = false;
 						}
 					}
 				}
