@@ -260,29 +260,39 @@ public class PuzzleTests : TestBase
 		Assert.Equal(1, completed());
 	}
 
-	[Fact]
-	public void P4_TurningTheDialBackToItsSolvedEndSolvesTheDialPuzzle()
+	/// <summary>A shown dial puzzle drawn by TRenderer, its rows one under another, each turning over a domain of 1.</summary>
+	private DialPuzzle Dial<TRenderer>(DialPuzzleInputRow[] rows) where TRenderer : Component
 	{
 		World();
 		DialPuzzle puzzle = null;
-		DialPuzzleInputRow row = null;
 		Engine.Build(() =>
 		{
 			puzzle = new GameObject("Dial").AddComponent<DialPuzzle>();
-			Set(puzzle, "_dialPuzzleRenderer", Child<Frame2DialRenderer>(puzzle.transform, Vector3.zero, "Renderer"));
+			Set(puzzle, "_dialPuzzleRenderer", Child<TRenderer>(puzzle.transform, Vector3.zero, "Renderer"));
 			DialPuzzleInput input = Child<DialPuzzleInput>(puzzle.transform, Vector3.zero, "Input");
-			row = Piece<DialPuzzleInputRow>(input.transform, Vector3.zero, "Row");
-			row.GetComponent<BoxCollider2D>().size = new Vector2(5, 1);
-			Set(row, "_touchable", row.gameObject.AddComponent<Touchable>());
-			Set(input, "_dials", new[] { row });
-			Set(input, "_domains", new[] { 1f });
+			for (int i = 0; i < rows.Length; i++)
+			{
+				rows[i] = Piece<DialPuzzleInputRow>(input.transform, new Vector3(0, -2 * i, 0), "Row");
+				rows[i].GetComponent<BoxCollider2D>().size = new Vector2(5, 1);
+				Set(rows[i], "_touchable", rows[i].gameObject.AddComponent<Touchable>());
+			}
+			Set(input, "_dials", rows);
+			Set(input, "_domains", Array.ConvertAll(rows, r => 1f));
 			Set(puzzle, "_dialPuzzleInput", input);
 		});
 		Frames(1);
 		puzzle.ShowPuzzle();
 		Seconds(2);
+		return puzzle;
+	}
+
+	[Fact]
+	public void P4_TurningTheDialBackToItsSolvedEndSolvesTheDialPuzzle()
+	{
+		DialPuzzleInputRow[] rows = new DialPuzzleInputRow[1];
+		DialPuzzle puzzle = Dial<Frame2DialRenderer>(rows);
 		Func<int> completed = Completions(puzzle);
-		float value = Get<float>(row, "_value");
+		float value = Get<float>(rows[0], "_value");
 		DragAndHold(Vector3.zero, new Vector3(-value / 2, 0, 0));
 		Seconds(2);
 		Assert.Equal(1, completed());
@@ -291,27 +301,8 @@ public class PuzzleTests : TestBase
 	[Fact]
 	public void P4_TheFourthFrameRendererWithTwoDialsDrawsWithoutErrorAndSolves()
 	{
-		World();
-		DialPuzzle puzzle = null;
 		DialPuzzleInputRow[] rows = new DialPuzzleInputRow[2];
-		Engine.Build(() =>
-		{
-			puzzle = new GameObject("Dial").AddComponent<DialPuzzle>();
-			Set(puzzle, "_dialPuzzleRenderer", Child<Frame4DialRenderer>(puzzle.transform, Vector3.zero, "Renderer"));
-			DialPuzzleInput input = Child<DialPuzzleInput>(puzzle.transform, Vector3.zero, "Input");
-			for (int i = 0; i < 2; i++)
-			{
-				rows[i] = Piece<DialPuzzleInputRow>(input.transform, new Vector3(0, -2 * i, 0), "Row");
-				rows[i].GetComponent<BoxCollider2D>().size = new Vector2(5, 1);
-				Set(rows[i], "_touchable", rows[i].gameObject.AddComponent<Touchable>());
-			}
-			Set(input, "_dials", rows);
-			Set(input, "_domains", new[] { 1f, 1f });
-			Set(puzzle, "_dialPuzzleInput", input);
-		});
-		Frames(1);
-		puzzle.ShowPuzzle();
-		Seconds(2);
+		DialPuzzle puzzle = Dial<Frame4DialRenderer>(rows);
 		AssertNoException();
 		Func<int> completed = Completions(puzzle);
 		foreach (DialPuzzleInputRow row in rows)
