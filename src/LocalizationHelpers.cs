@@ -1,7 +1,7 @@
 /*
  * Formats integers for the current I2 Localization language. Arabic-named languages get
  * digit-by-digit substitution, Chinese-named languages get numerals for 1 to 20, and all other
- * languages get the plain ToString result.
+ * numbers and languages get the plain ToString result.
  */
 using I2.Loc;
 
@@ -55,8 +55,7 @@ public static class LocalizationHelpers
     }
 
     /// <summary>
-    /// Covers only 1 to 20. Zero, negative numbers and anything above 20 return an empty string,
-    /// which GetLocalizedNumber passes on unchanged.
+    /// Covers 1 to 20. Zero, negative numbers and anything above 20 return the plain ToString result.
     /// </summary>
     public static string ToChineseNumeral(this int number)
     {
@@ -127,6 +126,10 @@ public static class LocalizationHelpers
             case 20:
                 output += "二";
                 output += "十";
+                break;
+
+            default:
+                output = number.ToString();
                 break;
         }
         return output;

@@ -271,6 +271,7 @@ public class BootTests : TestBase
 
 		I2.Loc.LocalizationManager.CurrentLanguage = "Chinese Simplified";
 		Assert.Equal("十四", LocalizationHelpers.GetLocalizedNumber(14));
+		Assert.Equal("21", LocalizationHelpers.GetLocalizedNumber(21));
 		I2.Loc.LocalizationManager.CurrentLanguage = "Arabic";
 		Assert.Equal("١٢", LocalizationHelpers.GetLocalizedNumber(12));
 		I2.Loc.LocalizationManager.CurrentLanguage = "English";
