@@ -306,6 +306,15 @@ public class MinigameTests : TestBase
 		Assert.True(game.Progress > 0.5f);
 		Assert.True(Get<RectTransform>(game, "_pan").localScale.x > 1.05f);
 		PointerUp();
+
+		Set(game, "_camera", new GameObject("Camera").AddComponent<Camera>());
+		game.ControllerInputEnabled = true;
+		game.DisableInput(); // while the pan is not held
+		Rewired.StandInInput.SetAxis("Horizontal", 1f);
+		Seconds(1);
+		Rewired.StandInInput.SetAxis("Horizontal", 0f);
+		Assert.True(GameCore.UsingController);
+		Assert.True(Get<RectTransform>(game, "_pan").localScale.x < 1.01f, "the stick still lifts the pan; errors: " + Errors());
 	}
 
 	[Fact]

@@ -37,8 +37,8 @@ namespace Levels.Minigames
 			if (IsTouching)
 			{
 				OnPointerUp( _touch );
-				ControllerInputEnabled = false;
 			}
+			ControllerInputEnabled = false;
 		}
 
 		protected override void LateUpdate()
